@@ -1,4 +1,5 @@
 using UnityEngine;
+using Elreno.Adrotator;
 using System.Collections;
 
 /// <summary>

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Bomb : MonoBehaviour
+{
+    public bool isExploded;
+
+    public void SetPhase(int phase)
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class FanSwitch : MonoBehaviour
+{
+    public int column;
+    public int row;
+    public bool Active;
+
+    public void OnHit()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Fish : MonoBehaviour
+{
+    public void OnHit()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RateUs : MonoBehaviour
+{
+    public const string RateSaveKey = "rate";
+}

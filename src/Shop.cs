@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Shop : MonoBehaviour
+{
+    public static bool IsShopActive;
+}

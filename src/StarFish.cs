@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StarFish : MonoBehaviour
+{
+    public int column;
+    public int row;
+
+    public void onHit(bool destroyNow)
+    {
+    }
+}
