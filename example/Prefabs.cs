@@ -4,7 +4,7 @@ using UnityEngine;
 /// The prefabs the game loads or is handed, built as the engine would from the project's assets,
 /// with blank art.
 /// </summary>
-public static class Prefabs
+public static partial class Prefabs
 {
     public static GameObject[] Fruits;
 
@@ -76,5 +76,17 @@ public static class Prefabs
         Spider spider = Sprite<Spider>("Sprites/Spider", "brick");
         spider.WebNestPrefab = Sprite("WebNest", "Untagged");
         spider.WebPrefab = Resources.Load("Sprites/Web") as GameObject;
+
+        RegisterPowerUps();
+        RegisterBlockers();
+        RegisterCreatures();
+        RegisterScreens();
+        RegisterMenu();
     }
+
+    static partial void RegisterPowerUps();
+    static partial void RegisterBlockers();
+    static partial void RegisterCreatures();
+    static partial void RegisterScreens();
+    static partial void RegisterMenu();
 }

@@ -59,12 +59,39 @@ public static class Program
                 Host.Key(KeyCode.Escape);
                 Host.Run(0.5f);
                 return null;
+            case "open":
+                return Open(words[1]);
+            case "send":
+                GameObject target = Host.Find(words[1]);
+                if (!target) return "nothing named " + words[1];
+                target.SendMessage(words[2]);
+                Host.Run(0.5f);
+                return null;
             case "look":
                 Host.Step();
                 return null;
             default:
                 return "unknown command: " + words[0];
         }
+    }
+
+    /// <summary>
+    /// Places a prefab, as the menu or the level map (not in this code) would: a settings board
+    /// is handed the menu it returns to.
+    /// </summary>
+    public static string Open(string name)
+    {
+        GameObject prefab = (Resources.Load(name) ?? Resources.Load("Prefabs/" + name)) as GameObject;
+        if (!prefab) return "no prefab named " + name;
+        GameObject placed = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+        GuiSettings settings = placed.GetComponent<GuiSettings>();
+        if (settings && MenuGui.current)
+        {
+            settings.parentMenu = MenuGui.current;
+            MenuGui.current.IsActive = false;
+        }
+        Host.Run(1f);
+        return null;
     }
 
     static readonly Dictionary<string, Vector2> Directions = new Dictionary<string, Vector2>

@@ -40,6 +40,11 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            foreach (GameObject go in objects)
+            {
+                go.isDestroyed = true;
+                foreach (Component c in go.components) c.isDestroyed = true;
+            }
             objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); servers.Clear(); scenes.Clear();
             waits.Clear(); waitUntil.Clear(); nextInput.Clear(); log.Clear(); errors.Clear(); GUI.drawn.Clear();
             Resources.registered.Clear();
@@ -47,7 +52,6 @@ namespace UnityEngine
             queuedClick = null; releaseNext = false; GUI.click = null;
             Input.mouse = Input.lastMouse = Vector3.zero; Input.mouseHeld = Input.mouseDown = Input.mouseUp = false;
             Input.touches.Clear(); Input.keysDown.Clear();
-            Time.time = 0f; Time.frameCount = 0;
             SceneManager.active = ""; SceneManager.pending = null;
             Application.platform = RuntimePlatform.Android;
         }
@@ -57,6 +61,9 @@ namespace UnityEngine
         public static void Scene(string name, Action build) { scenes[name] = build; }
         public static void Server(string hostName, Func<string, Dictionary<string, string>, string> handler) { servers[hostName] = handler; }
         public static void PlayerPrefsFile(string path) { PlayerPrefs.Load(path); }
+
+        /// <summary>The live scene object with that name, or null.</summary>
+        public static GameObject Find(string name) => SceneObjects().FirstOrDefault(o => o.name == name);
 
         public static void LoadScene(string name)
         {
