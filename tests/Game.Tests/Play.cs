@@ -26,17 +26,24 @@ public static class Play
         }
     }
 
-    /// <summary>Loads the game scene on that level without running a frame.</summary>
+    /// <summary>Loads the game scene on that level and runs its first frame, which loads the level.</summary>
     public static void Load(int level)
     {
         LevelFactory.CurrentLevel = level;
         Host.LoadScene(Scenes.Game);
+        Host.Step();
     }
 
     /// <summary>Starts the level and closes the objectives board and the hint overlay, until play is ready.</summary>
     public static void Start(int level)
     {
         Load(level);
+        Begin();
+    }
+
+    /// <summary>Runs the loaded level's start: closes the objectives board and the hint overlay, until play is ready.</summary>
+    public static void Begin()
+    {
         Host.Run(2f);
         ClickButton(0);
         Host.Run(2f);
@@ -89,7 +96,7 @@ public static class Play
             {
                 char c = rows[i][column];
                 if (c == '-') continue;
-                GameObject prefab = Prefabs.Fruits[System.Array.FindIndex(Scenes.FruitKinds, k => k[0] == (c == 'R' || c == 'J' ? 'A' : c))];
+                GameObject prefab = Prefabs.Fruits[System.Array.FindIndex(Scenes.FruitKinds, k => k[0] == ("RJcv".Contains(c) ? 'A' : c))];
                 Fruit fruit = Object.Instantiate(prefab, new Vector3(column, row, 1f), Quaternion.identity).GetComponent<Fruit>();
                 if (c == 'c') fruit.tag = "Cherries";
                 if (c == 'v') { fruit.tag = "vegetable"; fruit.IsVegetable = true; }
