@@ -67,6 +67,9 @@ public static class Program
                 target.SendMessage(words[2]);
                 Host.Run(0.5f);
                 return null;
+            case "publish":
+                StudioServers.Publish("android", int.Parse(words[1]));
+                return null;
             case "look":
                 Host.Step();
                 return null;
@@ -143,9 +146,21 @@ public static class Program
             string shown = drawn.kind == "button" ? "button " + drawn.rect : drawn.kind + " " + drawn.text;
             if (seen.Add(shown)) text.AppendLine("  " + shown);
         }
+        text.Append(Panel());
         foreach (string line in Host.log.Skip(logShown)) text.AppendLine("  log: " + line);
         logShown = Host.log.Count;
         return text.ToString().TrimEnd();
+    }
+
+    /// <summary>The settings panel's child objects that show: they are uGUI objects, not drawn with GUI.</summary>
+    static string Panel()
+    {
+        GameObject panel = Host.Find("SettingsPanel");
+        if (!panel || !panel.activeInHierarchy) return string.Empty;
+        SettingsUI ui = panel.GetComponent<SettingsUI>();
+        IEnumerable<GameObject> children = ui.SoundVolumes.Concat(ui.MusicVolumes).Append(ui.ConfirmWindow).Concat(ui.ConfirmMessages)
+            .Concat(new[] { ui.ConfirmYesButton, ui.ConfirmNoButton, ui.ConfirmcloseButton });
+        return "  panel: " + string.Join(" ", children.Where(c => c.activeInHierarchy).Select(c => c.name)) + "\n";
     }
 
     /// <summary>
@@ -155,7 +170,7 @@ public static class Program
     /// </summary>
     public static string Board()
     {
-        GameManager manager = GameManager.getInstance();
+        GameManager manager = GameObject.FindGameObjectWithTag("GameController") ? GameManager.getInstance() : null;
         if (!manager || LevelFactory.CurrentLevel > LevelFactory.MaxLevels) return string.Empty;
         Level level = manager.getLevel();
         StringBuilder text = new StringBuilder();

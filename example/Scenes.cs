@@ -37,6 +37,7 @@ public static class Scenes
 
         new GameObject("Achievements").AddComponent<Achievements>();
         new GameObject("AdRotator").AddComponent<MyAdRotator>();
+        StudioServers.Register();
     }
 
     static void RegisterArt()

@@ -113,6 +113,7 @@ public class GuiSettings : MonoBehaviour {
 				if(GUI.Button(faceboobRect,string.Empty,GUIStyle))
 				{
 					SoundManager.current.PlayClickSound();
+					MenuGui.current.ConnectFacebook();
 				}
 
 			}

@@ -376,8 +376,8 @@ public class SettingsUI : MonoBehaviour
                                     int level = 0;
                                     int.TryParse(res[0].Substring(5), out level);
                                     PlayerPrefs.SetString("level-" + level, res[1]);
-                                    if (lastLevel < c)
-                                        lastLevel = c;
+                                    if (lastLevel < level)
+                                        lastLevel = level;
                                 }
 
                             }
