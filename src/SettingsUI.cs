@@ -385,6 +385,8 @@ public class SettingsUI : MonoBehaviour
                             LevelFactory.LoadGameData();
                             PlayerPrefs.Save();
                         }
+                        else
+                            ShowConfirm(5);
                     }
                 }
             }

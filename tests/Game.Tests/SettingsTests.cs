@@ -177,6 +177,7 @@ public class SettingsTests
             return string.Join(" ", words);
         });
         LoadGame();
+        Assert.True(Shows(panel.ConfirmMessages[5]));
         Assert.Equal(0, LevelFactory.RubyCount);
         Assert.Equal(0, LevelFactory.getTotalStars());
         Send("CloseConfirm");
