@@ -50,7 +50,9 @@ public static class Program
                 return null;
             case "drag":
             case "touch":
-                return Swipe(words[0] == "touch", int.Parse(words[1]), int.Parse(words[2]), words[3]);
+                string error = Swipe(words[0] == "touch", int.Parse(words[1]), int.Parse(words[2]), words[3]);
+                Host.Run(1f);
+                return error;
             case "click":
                 Host.Click(float.Parse(words[1]), float.Parse(words[2]));
                 Host.Run(0.5f);
@@ -104,7 +106,7 @@ public static class Program
 
     /// <summary>
     /// Presses on the fruit at column, row and moves 20 pixels in the direction, with the mouse or
-    /// with one finger, then lets go and lets the board play out for a second.
+    /// with one finger, then lets go.
     /// </summary>
     public static string Swipe(bool touch, int column, int row, string direction)
     {
@@ -128,7 +130,7 @@ public static class Program
             Host.Step();
             Host.MouseUp();
         }
-        Host.Run(1f);
+        Host.Step();
         return null;
     }
 

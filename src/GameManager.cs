@@ -57,7 +57,7 @@ public class GameManager : MonoBehaviour {
     private List<GuiMessage> guiMessages = new List<GuiMessage>();
 
     public GameStatusList GameStatus = GameStatusList.Init;
-    public static bool VerticalHitDirect;
+    public static bool VerticalHitDirect = true;
 
     private bool testMode = false;
     private bool RepeatTest = true;

@@ -83,8 +83,8 @@ public static class Play
 
     /// <summary>
     /// Fills the loaded level's cells with fruits, top row first, one letter a cell: the first
-    /// letter of a fruit kind, c for cherries, v for a vegetable, R for a ruby, J for a jug, - for
-    /// none.
+    /// letter of a fruit kind, c for cherries, v for a vegetable, R for a ruby, = for an apple
+    /// juice, J for an apple jug, - for none.
     /// </summary>
     public static void Place(params string[] rows)
     {
@@ -96,12 +96,13 @@ public static class Play
             {
                 char c = rows[i][column];
                 if (c == '-') continue;
-                GameObject prefab = Prefabs.Fruits[System.Array.FindIndex(Scenes.FruitKinds, k => k[0] == ("RJcv".Contains(c) ? 'A' : c))];
+                GameObject prefab = Prefabs.Fruits[System.Array.FindIndex(Scenes.FruitKinds, k => k[0] == ("RJ=cv".Contains(c) ? 'A' : c))];
                 Fruit fruit = Object.Instantiate(prefab, new Vector3(column, row, 1f), Quaternion.identity).GetComponent<Fruit>();
                 if (c == 'c') fruit.tag = "Cherries";
                 if (c == 'v') { fruit.tag = "vegetable"; fruit.IsVegetable = true; }
                 if (c == 'R') fruit.powerUp = 3;
                 if (c == 'J') fruit.powerUp = 2;
+                if (c == '=') fruit.powerUp = 1;
                 fruit.column = column;
                 fruit.row = row;
                 level.setFruitLocation(column, row, fruit);
@@ -109,6 +110,14 @@ public static class Play
         }
     }
 
+    /// <summary>Runs frames until every one of the fruits has been hit (seen destroyed or put away) at least once.</summary>
+    public static bool AllHit(IEnumerable<Fruit> fruits, float seconds)
+    {
+        HashSet<Fruit> waiting = new HashSet<Fruit>(fruits);
+        return RunUntil(() => waiting.RemoveWhere(f => f.isDestroyed() || !f.gameObject.activeSelf) >= 0 && waiting.Count == 0, seconds);
+    }
+
+    /// <summary>Presses on a fruit and moves the mouse toward the other, then lets go, as the example's drag does.</summary>
     public static void Drag(Fruit from, Fruit to)
     {
         Program.Swipe(false, from.column, from.row, to.column < from.column ? "left" : to.column > from.column ? "right" : to.row > from.row ? "up" : "down");

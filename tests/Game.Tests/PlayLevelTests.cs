@@ -84,6 +84,7 @@ public class PlayLevelTests
         Fruit left = level.getFruitAtLocation(0, 0);
         Fruit right = level.getFruitAtLocation(1, 0);
         Play.Drag(left, right);
+        Host.Run(1f);
         Assert.Same(left, level.getFruitAtLocation(0, 0));
         Assert.Same(right, level.getFruitAtLocation(1, 0));
         Assert.Equal(new Vector3(0f, 0f, 1f).x, left.transform.position.x);
@@ -101,6 +102,7 @@ public class PlayLevelTests
         Level level = Play.Level;
         Fruit locked = level.getFruitAtLocation(0, 0);
         Play.Drag(locked, level.getFruitAtLocation(0, 1));
+        Host.Run(1f);
         Assert.Same(locked, level.getFruitAtLocation(0, 0));
         Assert.Equal(10, level.getMoves());
     }
