@@ -54,16 +54,7 @@ public static partial class Prefabs
             Fruits[i] = Fruit(Scenes.FruitKinds[i], Scenes.FruitKinds[i]).gameObject;
         }
 
-        Host.Register("Prefabs/Objectives", Make<GuiObjectives>("Objectives", "Objectives").gameObject);
-        Host.Register("Prefabs/Hints", Make<GuiHints>("Hints", "Objectives").gameObject);
-        Host.Register("Prefabs/MissionFailed", Make<GuiMissionFailed>("MissionFailed", "Untagged").gameObject);
-        Host.Register("Prefabs/Pause", Make<GuiPause>("Pause", "Untagged").gameObject);
         Host.Register("Prefabs/Shop", Make<Shop>("Shop", "shop").gameObject);
-        GuiLevelComplete levelComplete = Make<GuiLevelComplete>("LevelComplete", "Untagged");
-        levelComplete.RateUsPrefab = Make<RateUs>("RateUs", "Untagged").gameObject;
-        levelComplete.RemoveAdsPrefab = Resources.Load("Prefabs/Shop") as GameObject;
-        Host.Register("Prefabs/LevelComplete", levelComplete.gameObject);
-        Host.Register("NoLives", Make<GuiNoLives>("NoLives", "Untagged").gameObject);
 
         Sprite<Glass>("Sprites/Glass", "glass");
         Sprite<Web>("Sprites/Web", "glass");

@@ -45,7 +45,7 @@ public static class Scenes
         {
             Host.Register(path, Art.Texture(path, 720, 1280));
         }
-        foreach (string path in new[] { "GamePlay/Objective", "GamePlay/objectives", "GamePlay/objectives3", "GamePlay/LevelCompletedBoard" })
+        foreach (string path in new[] { "GamePlay/Objective", "GamePlay/objectives", "GamePlay/objectives3" })
         {
             Host.Register(path, Art.Texture(path, 600, 500));
         }
