@@ -37,7 +37,7 @@ public class EndScreenTests
     [Fact]
     public void CompletingALevelCountsTheScoreGivesStarsSavesAndContinuesToTheMap()
     {
-        Play.Setup(Level(1, "moves=2 score=30 scoreobjective=1"), Level(2, "moves=2"));
+        Play.Setup(Level(1, "moves=2 score=30 scoreobjective=1"));
         int lives = LevelFactory.lives;
         Play.Load(1);
         Host.Step();
