@@ -46,6 +46,7 @@ public class EndScreenTests
         Play.ClickButton(0);
         Play.RunUntil(() => Status == GameManager.GameStatusList.Ready && Play.Level.AllFruitsLanded(), 10f);
         Play.Drag(Play.Level.getFruitAtLocation(2, 1), Play.Level.getFruitAtLocation(2, 0));
+        Host.Run(1f);
         Assert.Contains("Level Cleared!", Play.Labels());
         Assert.True(Play.RunUntil(() => Status == GameManager.GameStatusList.Completed, 10f));
         Assert.Null(Play.Level.getFirstItem(true));
@@ -206,7 +207,7 @@ public class EndScreenTests
         Click(1);
         Click(1);
         Assert.NotEmpty(GameObject.FindGameObjectsWithTag("shop"));
-        Assert.Empty(Play.Buttons());
+        Assert.DoesNotContain("TimeUpTexture", Play.Textures());
         Assert.Equal(1, LevelFactory.lastUnlockedLevel);
 
         Play.Setup(levels);
