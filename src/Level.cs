@@ -100,6 +100,7 @@ namespace AssemblyCSharp
         public int GetMaxVegetables() { return maxVegetables; }
         public void SetMaxVegetables(int value) { maxVegetables = vegetables = value; }
         public int GetFishCount() { return fishCount; }
+        public void SetFishCount(int value) { fishCount = value; }
         public int GetLevelTargetFish() { return targetFish; }
         public void SetLevelTargetFish(int value) { targetFish = fishCount = value; }
         public int GetPuzzleIndex() { return puzzleIndex; }
