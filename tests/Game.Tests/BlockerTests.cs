@@ -51,9 +51,10 @@ public class BlockerTests : System.IDisposable
     [InlineData("53", 1)]
     public void AMatchOnALockedFruitBreaksOneStageOfItsGlassOrItsWeb(string code, int after)
     {
-        Begin("moves=20", "B S B", "S B S", "A " + code + "A C", "B O A");
-        Swipe(1, 1, "up");
+        Begin("moves=20", "B S B", "S B A", "A " + code + "A C", "B O A");
+        Swipe(1, 1, "right");
         Assert.Equal("Apple", FruitAt(1, 1).tag);
+        Assert.Equal(20, level.getMoves());
 
         Swipe(2, 0, "up");
         Assert.Equal(after, Code(1, 1));
