@@ -13,7 +13,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Texture mainTexture;
         public void SetTextureOffset(string property, Vector2 offset) { }
         public void SetTextureScale(string property, Vector2 scale) { }
     }
