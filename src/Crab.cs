@@ -1,11 +1,3 @@
-using UnityEngine;
-
-public class Crab : MonoBehaviour
+public class Crab : Creature
 {
-    public int column;
-    public int row;
-
-    public void OnHit()
-    {
-    }
 }

@@ -1,11 +1,3 @@
-using UnityEngine;
-
-public class SeaHorse : MonoBehaviour
+public class SeaHorse : Creature
 {
-    public int column;
-    public int row;
-
-    public void OnHit()
-    {
-    }
 }

@@ -1,12 +1,16 @@
-using UnityEngine;
-
-public class Witch : MonoBehaviour
+/// <summary>
+/// A witch stands on its cell; an angry one takes two hits more.
+/// </summary>
+public class Witch : Creature
 {
-    public int column;
-    public int row;
     public bool IsAngry;
 
-    public void OnHit()
+    protected override void Start()
     {
+        if (IsAngry)
+        {
+            health += 2;
+        }
+        base.Start();
     }
 }
