@@ -2,15 +2,27 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// A small puffer fish takes one hit. A big one splits, when it dies, into small ones on the free
-/// neighbouring cells, and they grow in.
+/// A puffer fish on a fruit's cell. A small one takes one hit; a big one takes two and, when it
+/// dies, splits into small ones on the free neighbouring cells, which grow in.
 /// </summary>
-public class PuffFish : Creature
+public class PuffFish : MonoBehaviour
 {
+    private GameManager manager;
+    public GameObject DestroyEffect;
+    public AudioClip HitSound;
+    public AudioClip KillSound;
+    public int column;
+    public int row;
+    public int health = 2;
     public bool ChildStart;
     public bool BigFish;
 
-    protected override void Start()
+    void Awake()
+    {
+        manager = GameManager.getInstance();
+    }
+
+    void Start()
     {
         if (!BigFish)
         {
@@ -20,12 +32,21 @@ public class PuffFish : Creature
         {
             StartCoroutine(GrowIn());
         }
-        base.Start();
+        manager.getLevel().setGhostLocation(column, row, this.gameObject);
     }
 
-    protected override void Leave()
+    public void OnHit()
     {
-        base.Leave();
+        health--;
+        if (health > 0)
+        {
+            manager.PlaySound(HitSound, 0.8f);
+            return;
+        }
+        manager.PlaySound(KillSound, 0.8f);
+        Instantiate(DestroyEffect, this.transform.position, Quaternion.identity);
+        manager.getLevel().setGhostLocation(column, row, null);
+        manager.getLevel().setGameObjectLocation(column, row, null);
         if (BigFish)
         {
             foreach (Fruit fruit in manager.getLevel().getNeighborFruits(column, row, false))
@@ -36,6 +57,7 @@ public class PuffFish : Creature
                 }
             }
         }
+        Destroy(this.gameObject);
     }
 
     IEnumerator GrowIn()

@@ -8,8 +8,15 @@ using AssemblyCSharp;
 /// there; a running one stands in the ghost grid and moves now and then onto a free neighbouring
 /// fruit, as a ghost does.
 /// </summary>
-public class Tarantula : Creature
+public class Tarantula : MonoBehaviour
 {
+    private GameManager manager;
+    public GameObject DestroyEffect;
+    public AudioClip HitSound;
+    public AudioClip KillSound;
+    public int column;
+    public int row;
+    public int health = 2;
     public bool Running;
 
     private int lastPosX = -1;
@@ -17,12 +24,17 @@ public class Tarantula : Creature
     private int MovingDelay = 6;
     private bool isMoving;
 
-    protected override void Start()
+    void Awake()
+    {
+        manager = GameManager.getInstance();
+    }
+
+    void Start()
     {
         // A sitting one is not in the ghost grid too, or each blast would hit it twice.
         if (Running)
         {
-            base.Start();
+            manager.getLevel().setGhostLocation(column, row, this.gameObject);
             InvokeRepeating("RunAround", Random.Range(MovingDelay, MovingDelay + 10), MovingDelay);
         }
     }
@@ -67,12 +79,25 @@ public class Tarantula : Creature
         isMoving = false;
     }
 
-    protected override void Leave()
+    public void OnHit()
     {
-        base.Leave();
-        if (!Running)
+        health--;
+        if (health > 0)
         {
-            manager.getLevel().setLevelMapItemAtLocation(column, row, 1);
+            manager.PlaySound(HitSound, 0.8f);
+            return;
         }
+        manager.PlaySound(KillSound, 0.8f);
+        Instantiate(DestroyEffect, this.transform.position, Quaternion.identity);
+        if (Running)
+        {
+            manager.getLevel().setGhostLocation(column, row, null);
+        }
+        else
+        {
+            manager.getLevel().setGameObjectLocation(column, row, null);
+            manager.getLevel().setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
+        }
+        Destroy(this.gameObject);
     }
 }

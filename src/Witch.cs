@@ -1,16 +1,45 @@
+using UnityEngine;
+
 /// <summary>
-/// A witch stands on its cell; an angry one takes two hits more.
+/// A witch on a fruit's cell: each juice or jug blast on it takes one health, and an angry one has
+/// two more. With none left it leaves the board.
 /// </summary>
-public class Witch : Creature
+public class Witch : MonoBehaviour
 {
+    private GameManager manager;
+    public GameObject DestroyEffect;
+    public AudioClip HitSound;
+    public AudioClip KillSound;
+    public int column;
+    public int row;
+    public int health = 2;
     public bool IsAngry;
 
-    protected override void Start()
+    void Awake()
+    {
+        manager = GameManager.getInstance();
+    }
+
+    void Start()
     {
         if (IsAngry)
         {
             health += 2;
         }
-        base.Start();
+        manager.getLevel().setGhostLocation(column, row, this.gameObject);
+    }
+
+    public void OnHit()
+    {
+        health--;
+        if (health > 0)
+        {
+            manager.PlaySound(HitSound, 0.8f);
+            return;
+        }
+        manager.PlaySound(KillSound, 0.8f);
+        Instantiate(DestroyEffect, this.transform.position, Quaternion.identity);
+        manager.getLevel().setGhostLocation(column, row, null);
+        Destroy(this.gameObject);
     }
 }
