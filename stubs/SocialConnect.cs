@@ -1,5 +1,5 @@
 // Stand-in for the Facebook sign-in, sharing and stats service, which cannot be had here. Signing
-// in makes a token locally; every post is kept in Posts and logged, and goes nowhere else.
+// in makes a token locally; every post is kept in a list and logged, and goes nowhere else.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,7 +9,7 @@ public class SocialConnect
     private static SocialConnect instance;
     private string accessToken;
 
-    public List<string> Posts = new List<string>();
+    private List<string> posts = new List<string>();
 
     public static SocialConnect getInstance()
     {
@@ -22,7 +22,7 @@ public class SocialConnect
 
     void Post(string post)
     {
-        Posts.Add(post);
+        posts.Add(post);
         Host.Log("post " + post);
     }
 

@@ -7,9 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
-
     public class Object
     {
         public string name = "";
@@ -30,12 +27,6 @@ namespace UnityEngine
             GameObject clone = Host.Clone(source, position, rotation);
             if (original is GameObject) return clone as T;
             return clone.components[source.components.IndexOf(original as Component)] as T;
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            GameObject source = original as GameObject ?? (original as Component).gameObject;
-            return Instantiate(original, source.transform.position, source.transform.rotation);
         }
 
         public static void Destroy(Object obj)
