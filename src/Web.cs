@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// A web over a fruit: the fruit is locked until one hit removes the web.
@@ -13,6 +14,17 @@ public class Web : MonoBehaviour
     void Awake()
     {
         manager = GameManager.getInstance();
+    }
+
+    IEnumerator Start()
+    {
+        Vector3 from = transform.position;
+        Vector3 step = (new Vector3(column, row, 0.65f) - from) * (1f / 30f);
+        for (int i = 1; i <= 30; i++)
+        {
+            transform.position = from + step * i;
+            yield return null;
+        }
     }
 
     public void OnHit()

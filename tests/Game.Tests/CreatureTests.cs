@@ -95,6 +95,10 @@ public class CreatureTests
         Spider redBack = Block<Spider>(1, 3);
         spider.gameObject.SendMessage("ThrowWeb");
         Assert.Equal(1, Level.getItemCountInMap(53));
+        MatchPoint webbed = Cells().First(p => Level.getLevelMapItemAtLocation(p.column, p.row) == 53);
+        Host.Run(1f);
+        Vector3 web = Level.getGameObjectAtLocation(webbed.column, webbed.row).transform.position;
+        Assert.Equal(((double)webbed.column, (double)webbed.row, 0.65), (System.Math.Round(web.x, 3), System.Math.Round(web.y, 3), System.Math.Round(web.z, 3)));
 
         Blast(4, 1);
         Assert.True(spider);
