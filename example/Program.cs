@@ -38,6 +38,7 @@ public static class Program
             string error = Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
             Console.WriteLine(error ?? Report(line == "look"));
         }
+        Host.Quit();
     }
 
     /// <summary>Carries out one command; returns an error text when the command is not understood.</summary>

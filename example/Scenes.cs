@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Elreno.Adrotator;
 
@@ -37,7 +38,7 @@ public static class Scenes
 
         new GameObject("Achievements").AddComponent<Achievements>();
         new GameObject("AdRotator").AddComponent<MyAdRotator>();
-        StudioServers.Register();
+        StudioServers.Register(prefsFile == null ? null : Path.Combine(Path.GetDirectoryName(prefsFile), "saves.txt"));
     }
 
     static void RegisterArt()

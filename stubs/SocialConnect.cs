@@ -1,15 +1,14 @@
-// Stand-in for the Facebook sign-in, sharing and stats service, which cannot be had here. Signing
-// in makes a token locally; every post is kept in a list and logged, and goes nowhere else.
+// Stand-in for the Facebook sign-in, sharing and stats service, which cannot be had here. Every
+// sign-in is the same player, whose id is made once and kept in player.txt beside the program; the
+// token names that player. Every post is logged and goes nowhere else.
 using System;
-using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public class SocialConnect
 {
     private static SocialConnect instance;
     private string accessToken;
-
-    private List<string> posts = new List<string>();
 
     public static SocialConnect getInstance()
     {
@@ -22,7 +21,6 @@ public class SocialConnect
 
     void Post(string post)
     {
-        posts.Add(post);
         Host.Log("post " + post);
     }
 
@@ -33,9 +31,16 @@ public class SocialConnect
 
     public void FBConnect(Action<bool> callback)
     {
-        accessToken = Guid.NewGuid().ToString("N");
+        accessToken = PlayerId() + "." + Guid.NewGuid().ToString("N");
         Post("login");
         callback(true);
+    }
+
+    static string PlayerId()
+    {
+        string file = Path.Combine(AppContext.BaseDirectory, "player.txt");
+        if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+        return File.ReadAllText(file);
     }
 
     public void Logout()

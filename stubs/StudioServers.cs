@@ -1,9 +1,11 @@
 // Stand-in for the studio's web servers, which cannot be had here: the update check
 // (www.updates.example), which answers the version the studio has published for a platform page,
-// and the save/load game pages (www.studio.example), which keep one saved game a sign-in token.
+// and the save/load game pages (www.studio.example), which keep one saved game a player, the one
+// that the sign-in token names.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -13,12 +15,17 @@ public static class StudioServers
 
     static Dictionary<string, int> published = new Dictionary<string, int>();
     static Dictionary<string, string[]> saves = new Dictionary<string, string[]>();
+    static string savesFile;
 
-    /// <summary>Starts both servers afresh: nothing published, nothing saved.</summary>
-    public static void Register()
+    /// <summary>Starts both servers: nothing published; the saved games come from the file, or start empty and stay in memory without one.</summary>
+    public static void Register(string file)
     {
         published.Clear();
         saves.Clear();
+        savesFile = file;
+        if (file != null && File.Exists(file))
+            foreach (string[] words in File.ReadAllLines(file).Select(line => line.Split('\t')))
+                saves[words[0]] = new[] { words[1], words[2] };
         Host.Server("www.updates.example", UpdateCheck);
         Host.Server("www.studio.example", SaveLoad);
     }
@@ -37,19 +44,20 @@ public static class StudioServers
 
     public static string SaveLoad(string path, Dictionary<string, string> form)
     {
-        string token = Field(form, "token"), time = Field(form, "time");
+        string token = Field(form, "token"), time = Field(form, "time"), player = token.Split('.')[0];
         if (path.EndsWith("/save.php"))
         {
             string data = Field(form, "data");
             if (Field(form, "hash") != MD5(token + Secret + data + time + Field(form, "platform")))
                 return "no";
-            saves[token] = new[] { data, Field(form, "stars") };
+            saves[player] = new[] { data, Field(form, "stars") };
+            if (savesFile != null) File.WriteAllLines(savesFile, saves.Select(s => s.Key + "\t" + string.Join("\t", s.Value)));
             return "ok";
         }
         if (path.EndsWith("/load.php"))
         {
             string[] saved;
-            if (Field(form, "hash") != MD5(token + Secret + time) || !saves.TryGetValue(token, out saved))
+            if (Field(form, "hash") != MD5(token + Secret + time) || !saves.TryGetValue(player, out saved))
                 return "no";
             string base64 = Convert.ToBase64String(Encoding.ASCII.GetBytes(saved[0]));
             return base64 + " " + MD5(base64 + Secret + time) + " " + saved[1];

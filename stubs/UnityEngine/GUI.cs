@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum ScaleMode { StretchToFill, ScaleToFit }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, UpperCenter, MiddleLeft, MiddleCenter }
 
     public class GUIStyleState
     {
@@ -53,7 +53,6 @@ namespace UnityEngine
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) => DrawTexture(position, image);
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) => DrawTexture(position, image);
 
-        public static void Label(Rect position, string text) => Record("label", text, position);
         public static void Label(Rect position, string text, GUIStyle style) => Record("label", text, position);
 
         public static bool Button(Rect position, string text) => Button(position, text, null);

@@ -61,6 +61,8 @@ namespace UnityEngine
         public static void Scene(string name, Action build) { scenes[name] = build; }
         public static void Server(string hostName, Func<string, Dictionary<string, string>, string> handler) { servers[hostName] = handler; }
         public static void PlayerPrefsFile(string path) { PlayerPrefs.Load(path); }
+        /// <summary>The application quits: the engine writes the player prefs.</summary>
+        public static void Quit() { PlayerPrefs.Save(); }
 
         /// <summary>The live scene object with that name, or null.</summary>
         public static GameObject Find(string name) => SceneObjects().FirstOrDefault(o => o.name == name);

@@ -49,7 +49,6 @@ namespace UnityEngine
         public Transform transform;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
 
         internal GameObject(string name, bool prefab)
@@ -62,7 +61,6 @@ namespace UnityEngine
             if (!prefab) Host.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !isDestroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

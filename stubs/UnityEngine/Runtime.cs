@@ -34,9 +34,9 @@ namespace UnityEngine
         public static void OpenURL(string url) { Host.Log("open url " + url); }
     }
 
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch
     {
@@ -104,7 +104,6 @@ namespace UnityEngine
     {
         public string text = "";
         public string error;
-        public bool isDone => true;
 
         public WWW(string url) : this(url, null) { }
 

@@ -76,7 +76,7 @@ public class SettingsTests
     }
 
     [Fact]
-    public void SettingsPanelShowsTheVolumesSignsOutAndSavesAndLoadsTheGame()
+    public void SettingsPanelShowsTheVolumesSavesSignsOutAndLoadsTheGameAfterASignIn()
     {
         Menu();
         LevelFactory.SoundVolume = 60;
@@ -94,6 +94,11 @@ public class SettingsTests
         Assert.True(Shows(panel.ConfirmMessages[3]));
         Send("CloseConfirm");
 
+        Send("OnLogoutClick");
+        Assert.True(Shows(panel.ConfirmMessages[0]));
+        Send("AcceptConfirm");
+        Assert.False(SignedIn);
+
         PlayerPrefs.DeleteAll();
         LevelFactory.LoadGameData();
         Send("OnLoadGameClick");
@@ -104,11 +109,6 @@ public class SettingsTests
         Assert.Equal(3, LevelFactory.getTotalStars());
         Assert.Equal(4, LevelFactory.lastUnlockedLevel);
         Send("CloseConfirm");
-
-        Send("OnLogoutClick");
-        Assert.True(Shows(panel.ConfirmMessages[0]));
-        Send("AcceptConfirm");
-        Assert.False(SignedIn);
         Send("CloseSettings");
         Assert.False(panel.gameObject.activeSelf);
         Assert.Empty(Host.errors);
