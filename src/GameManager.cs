@@ -1208,6 +1208,7 @@ public class GameManager : MonoBehaviour {
         // Boosts that found no plain cell are returned to the ruby count and saved, so they are
         // not lost.
         LevelFactory.RubyCount += BoostCount;
+        BoostCount = 0;
         LevelFactory.SaveData();
 
         hintCounter = 0f;
@@ -1733,7 +1734,7 @@ public class GameManager : MonoBehaviour {
                         target.HitFruit(destination, 20);
                         level.setMoves(level.getMoves() - 1);
                     }
-                    else if(!target.IsVegetable)
+                    else if(destination.tag == "ruby" && !target.IsVegetable)
                     {
                         destination.HitFruit(target, 20);
                         level.setMoves(level.getMoves() - 1);

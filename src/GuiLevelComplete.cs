@@ -68,8 +68,9 @@ public class GuiLevelComplete : MonoBehaviour {
         {
             // Escape is only honoured after the Continue sign has fully dropped, so the count-up
             // and save are not skipped.
-            if (Input.GetKeyDown(KeyCode.Escape) && yPositionContinue==0f)
+            if (Input.GetKeyDown(KeyCode.Escape) && yPositionContinue==0f && !continueClicked)
             {
+                continueClicked = true;
                 StartCoroutine(LoadLevelMap());
             }
         }

@@ -72,7 +72,7 @@ public class GuiMissionFailed : MonoBehaviour {
         BoardRect.y = -BoardRect.height;
         // Button strip starts partly hidden behind the board and slides down until 95% of board
         // height in dropDown.
-        ButtonsPositionY = Board.height * 0.3f;
+        ButtonsPositionY = BoardRect.height * 0.3f;
         StartCoroutine(dropDown());
 
         SocialConnect.getInstance().SubmitStats(manager.getLevel().getLevel(), 0, 0, false, Mathf.FloorToInt(manager.getLevel().getTimeLimit()), manager.getLevel().getMoves());

@@ -72,6 +72,8 @@ public class SettingsUI : MonoBehaviour
     IEnumerator _OnLogoutClick()
     {
         IsActive = false;
+        ConfirmYesButton.SetActive(true);
+        ConfirmNoButton.SetActive(true);
         ConfirmWindow.SetActive(true);
         ShowConfirm(0);
         confirmResult = false;
@@ -306,6 +308,8 @@ public class SettingsUI : MonoBehaviour
 
         IsActive = false;
 
+        ConfirmYesButton.SetActive(true);
+        ConfirmNoButton.SetActive(true);
         ConfirmWindow.SetActive(true);
         ShowConfirm(1);
         confirmResult = false;
@@ -388,6 +392,8 @@ public class SettingsUI : MonoBehaviour
                         else
                             ShowConfirm(5);
                     }
+                    else
+                        ShowConfirm(5);
                 }
             }
             else

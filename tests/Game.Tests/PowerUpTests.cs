@@ -94,6 +94,13 @@ public class PowerUpTests
         Assert.False(lemon.isDestroyed());
         Assert.True(Host.Find("RubyBeamEffect"));
         Assert.Equal(19, level.getMoves());
+
+        level = StartBoard(Keys, "COSLB", "BRvOC", "SCOLS");
+        Fruit ruby = level.getFruitAtLocation(1, 1);
+        Play.Drag(ruby, level.getFruitAtLocation(2, 1));
+        Host.Run(2f);
+        Assert.False(ruby.isDestroyed());
+        Assert.Equal(20, level.getMoves());
     }
 
     [Fact]

@@ -92,10 +92,11 @@ public class SettingsTests
         Send("OnSaveGameClick");
         Assert.True(SignedIn);
         Assert.True(Shows(panel.ConfirmMessages[3]));
-        Send("CloseConfirm");
+        Program.Run(new[] { "key", "escape" });
 
         Send("OnLogoutClick");
         Assert.True(Shows(panel.ConfirmMessages[0]));
+        Assert.True(Shows(panel.ConfirmYesButton) && Shows(panel.ConfirmNoButton));
         Send("AcceptConfirm");
         Assert.False(SignedIn);
 
