@@ -48,7 +48,7 @@ public class BlackGhost : MonoBehaviour
 		// upper bound. After that it repeats every MovingDelay + 8 - difficulty seconds, so
 		// difficulty 2 gives 14 seconds.
 		InvokeRepeating("RunAround", Random.Range(MovingDelay, MovingDelay + Random.Range(4, 14)), MovingDelay + (8 - manager.getLevel().getDifficulty()));
-		manager.getLevel().setGhostLocation(column, row, base.gameObject);
+		manager.getLevel().setGhostLocation(column, row, gameObject);
 	}
 
 	private void RunAround()
@@ -70,22 +70,22 @@ public class BlackGhost : MonoBehaviour
 		lastPosY = row;
 		column = randomFruit.column;
 		row = randomFruit.row;
-		manager.getLevel().setGhostLocation(column, row, base.gameObject);
+		manager.getLevel().setGhostLocation(column, row, gameObject);
 		Fruit fruitAtLocation = manager.getLevel().getFruitAtLocation(lastPosX, lastPosY);
 		// There is a one-in-six chance of a drop, and only when a fruit still sits on the cell
 		// just left.
-		if (Random.Range(0, 6) == 1 && (bool)fruitAtLocation)
+		if (Random.Range(0, 6) == 1 && fruitAtLocation)
 		{
 			if (DropGhost)
 			{
-				GameObject ghostObject = Object.Instantiate(GhostPrefab, new Vector3(lastPosX, lastPosY, 0.6f), Quaternion.identity);
+				GameObject ghostObject = Instantiate(GhostPrefab, new Vector3(lastPosX, lastPosY, 0.6f), Quaternion.identity);
 				Ghost ghost = ghostObject.GetComponent<Ghost>();
 				ghost.column = lastPosX;
 				ghost.row = lastPosY;
 			}
 			else
 			{
-				GameObject pumpkinObject = Object.Instantiate(PumpkinPrefab, new Vector3(lastPosX, lastPosY, 1f), Quaternion.identity);
+				GameObject pumpkinObject = Instantiate(PumpkinPrefab, new Vector3(lastPosX, lastPosY, 1f), Quaternion.identity);
 				Pumpkin pumpkin = pumpkinObject.GetComponent<Pumpkin>();
 				pumpkin.column = lastPosX;
 				pumpkin.row = lastPosY;
@@ -116,45 +116,45 @@ public class BlackGhost : MonoBehaviour
 		// Each axis step is scaled by its own distance, so both axes arrive together in about
 		// 1/moveSpeed seconds. With moveSpeed 3, a 6-tile jump moves 18 units/s and takes about
 		// 0.33 s.
-		float xMoveSize = Mathf.Abs(base.transform.position.x - (float)column);
-		float yMoveSize = Mathf.Abs(base.transform.position.y - (float)row);
+		float xMoveSize = Mathf.Abs(transform.position.x - column);
+		float yMoveSize = Mathf.Abs(transform.position.y - row);
 		// The exact float comparison ends because every step clamps to the target.
-		while (base.transform.position.x != (float)column || base.transform.position.y != (float)row)
+		while (transform.position.x != column || transform.position.y != row)
 		{
-			Vector3 newPosition = new Vector3(base.transform.position.x, base.transform.position.y, 0.5f);
-			if (base.transform.position.x < (float)column)
+			Vector3 newPosition = new Vector3(transform.position.x, transform.position.y, 0.5f);
+			if (transform.position.x < column)
 			{
 				newPosition.x += moveSpeed * Time.deltaTime * xMoveSize;
-				if (newPosition.x > (float)column)
+				if (newPosition.x > column)
 				{
 					newPosition.x = column;
 				}
 			}
-			else if (base.transform.position.x > (float)column)
+			else if (transform.position.x > column)
 			{
 				newPosition.x -= moveSpeed * Time.deltaTime * xMoveSize;
-				if (newPosition.x < (float)column)
+				if (newPosition.x < column)
 				{
 					newPosition.x = column;
 				}
 			}
-			if (base.transform.position.y < (float)row)
+			if (transform.position.y < row)
 			{
 				newPosition.y += moveSpeed * Time.deltaTime * yMoveSize;
-				if (newPosition.y > (float)row)
+				if (newPosition.y > row)
 				{
 					newPosition.y = row;
 				}
 			}
-			else if (base.transform.position.y > (float)row)
+			else if (transform.position.y > row)
 			{
 				newPosition.y -= moveSpeed * Time.deltaTime * yMoveSize;
-				if (newPosition.y < (float)row)
+				if (newPosition.y < row)
 				{
 					newPosition.y = row;
 				}
 			}
-			base.transform.position = newPosition;
+			transform.position = newPosition;
 			yield return null;
 		}
 		if (RightDirection)
@@ -206,9 +206,9 @@ public class BlackGhost : MonoBehaviour
 		else
 		{
 			manager.PlaySound(GhostKillSound, 1f);
-			Object.Instantiate(DestroyEffect, base.transform.position, Quaternion.identity);
+			Instantiate(DestroyEffect, transform.position, Quaternion.identity);
 			manager.getLevel().setGhostLocation(column, row, null);
-			Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
@@ -218,18 +218,16 @@ public class BlackGhost : MonoBehaviour
 		// each frame.
 		for (int i = 0; i < 15; i++)
 		{
-			Vector3 localScale = base.transform.localScale;
-			float scale = (localScale.x += 0.09f);
-			localScale.y = scale;
-			base.transform.localScale = localScale;
+			Vector3 localScale = transform.localScale;
+			localScale.x = localScale.y = localScale.x + 0.09f;
+			transform.localScale = localScale;
 			yield return null;
 		}
-		for (int j = 0; j < 15; j++)
+		for (int i = 0; i < 15; i++)
 		{
-			Vector3 localScale2 = base.transform.localScale;
-			float scale = (localScale2.x -= 0.09f);
-			localScale2.y = scale;
-			base.transform.localScale = localScale2;
+			Vector3 localScale = transform.localScale;
+			localScale.x = localScale.y = localScale.x - 0.09f;
+			transform.localScale = localScale;
 			yield return null;
 		}
 		yield return null;

@@ -96,7 +96,7 @@ public class Fruit : MonoBehaviour
         if (timeBonusPrefab)
         {
             TimeBonus = true;
-            TimeBonusInstance = (GameObject)Instantiate(timeBonusPrefab, new Vector3(this.transform.position.x - 0.25f, this.transform.position.y + 0.25f, this.transform.position.z - 0.2f), this.transform.rotation);
+            TimeBonusInstance = Instantiate(timeBonusPrefab, new Vector3(this.transform.position.x - 0.25f, this.transform.position.y + 0.25f, this.transform.position.z - 0.2f), this.transform.rotation);
             TimeBonusInstance.transform.parent = this.transform;
         }
     }
@@ -529,7 +529,7 @@ public class Fruit : MonoBehaviour
                 case "select":
                     if (effects[1])
                     {
-                        selectObject = (GameObject)Instantiate(effects[1], newPos, Quaternion.identity);
+                        selectObject = Instantiate(effects[1], newPos, Quaternion.identity);
                     }
                     selectObject.transform.parent = this.transform;
                     break;
@@ -542,19 +542,19 @@ public class Fruit : MonoBehaviour
             case "hit":
                 if (effects[0])
                 {
-                    effectObject = (GameObject)Instantiate(effects[0], newPos, Quaternion.identity);
+                    effectObject = Instantiate(effects[0], newPos, Quaternion.identity);
                 }
                 break;
             case "select":
                 if (effects[1])
                 {
-                    selectObject = (GameObject)Instantiate(effects[1], newPos, Quaternion.identity);
+                    selectObject = Instantiate(effects[1], newPos, Quaternion.identity);
                 }
                 break;
             case "lightening":
                 if (effects[2])
                 {
-                    effectObject = (GameObject)Instantiate(effects[2], newPos, Quaternion.identity);
+                    effectObject = Instantiate(effects[2], newPos, Quaternion.identity);
                 }
                 break;
         }
@@ -943,8 +943,7 @@ public class Fruit : MonoBehaviour
 
             // The default colour to clear comes from the level's first item. It is replaced by the
             // partner's tag when the ruby was swapped with a tile.
-            Fruit tmpTarget = manager.getLevel().getFirstItem(false);
-            string targetTag = tmpTarget.tag;
+            string targetTag = manager.getLevel().getFirstItem(false).tag;
 
             int targetPowerUp = 0;
             if (target)
@@ -1190,7 +1189,7 @@ public class Fruit : MonoBehaviour
 
         GetComponent<Renderer>().enabled = false;
 
-        GameObject newGameObject = (GameObject)Instantiate(CoralPrefab, transform.position, Quaternion.identity);
+        GameObject newGameObject = Instantiate(CoralPrefab, transform.position, Quaternion.identity);
         Coral newCoral = newGameObject.GetComponent<Coral>();
         newCoral.column = column;
         newCoral.row = row;
@@ -1289,7 +1288,7 @@ public class Fruit : MonoBehaviour
         }
 
         //show Ice
-        GameObject newGameObject = (GameObject)Instantiate(IceCubePrefab, transform.position, Quaternion.identity);
+        GameObject newGameObject = Instantiate(IceCubePrefab, transform.position, Quaternion.identity);
 
         Vector3 scale = newGameObject.transform.localScale;
         scale.x = scale.y = 0.1f;

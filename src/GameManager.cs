@@ -98,7 +98,7 @@ public class GameManager : MonoBehaviour {
 
         // The height-to-width ratio is floored at 1.59, so wide screens are framed as if they were
         // at least that tall. For example, 1.59 * 4.5 gives an orthographic size of about 7.16.
-        float cameraRatio = (float)Screen.height / (float)Screen.width;
+        float cameraRatio = (float)Screen.height / Screen.width;
         if (cameraRatio < 1.59f)
         {
             cameraRatio = 1.59f;
@@ -119,7 +119,7 @@ public class GameManager : MonoBehaviour {
         background.pixelInset = r;
 
         MusicVolume = LevelFactory.MusicVolume;
-        GetComponent<AudioSource>().volume = (float)(MusicVolume / 100f);
+        GetComponent<AudioSource>().volume = MusicVolume / 100f;
         LoadLevel(LevelFactory.CurrentLevel);
 	}
 
@@ -129,7 +129,7 @@ public class GameManager : MonoBehaviour {
         if (MusicVolume != LevelFactory.MusicVolume)
         {
             MusicVolume = LevelFactory.MusicVolume;
-            GetComponent<AudioSource>().volume = (float)(MusicVolume / 100f);
+            GetComponent<AudioSource>().volume = MusicVolume / 100f;
         }
 
         if (GameStatus == GameStatusList.Paused)
@@ -357,18 +357,15 @@ public class GameManager : MonoBehaviour {
 
         if (GameStatus == GameStatusList.Ready)
         {
-            if (GameStatus == GameStatusList.Ready)
+            if (level.getScore() >= level.getScoreGoal() || !level.IsScoreObjective())
             {
-                if (level.getScore() >= level.getScoreGoal() || !level.IsScoreObjective())
+                // The level is won when the score goal is met or not used, and no blocks,
+                // vegetables, fish or unsolved puzzle remain. allowMove is cleared so this
+                // triggers only once.
+                if (level.getBlocksLeft() == 0 && level.GetVegetables() <= 0 && GameObject.FindGameObjectsWithTag("vegetable").Length == 0 && level.GetFishCount() <= 0 && allowMove && level.GetPuzzleResolved())
                 {
-                    // The level is won when the score goal is met or not used, and no blocks,
-                    // vegetables, fish or unsolved puzzle remain. allowMove is cleared so this
-                    // triggers only once.
-                    if (level.getBlocksLeft() == 0 && level.GetVegetables() <= 0 && GameObject.FindGameObjectsWithTag("vegetable").Length == 0 && level.GetFishCount() <= 0 && allowMove && level.GetPuzzleResolved())
-                    {
-                        allowMove = false;
-                        StartCoroutine(LevelCompleted());
-                    }
+                    allowMove = false;
+                    StartCoroutine(LevelCompleted());
                 }
             }
 
@@ -669,8 +666,7 @@ public class GameManager : MonoBehaviour {
 
     public void addGuiMessage(string strMessage, float delay, Color color, string callBack = "")
     {
-        GuiMessage guiMessage;
-        guiMessage = new GuiMessage();
+        GuiMessage guiMessage = new GuiMessage();
         guiMessage.message = strMessage;
         guiMessage.delay = delay;
         guiMessage.color = color;
@@ -747,7 +743,7 @@ public class GameManager : MonoBehaviour {
         {
             level = LevelFactory.loadLevel(LevelFactory.CurrentLevel);
 
-            float cameraRatio = (float)Screen.height / (float)Screen.width;
+            float cameraRatio = (float)Screen.height / Screen.width;
             if (cameraRatio < 1.59f)
             {
                 cameraRatio = 1.59f;
@@ -956,7 +952,7 @@ public class GameManager : MonoBehaviour {
 
                             // Fruits sit at z 0.9, between the cell background at 1.1 and the
                             // obstacles placed nearer the camera.
-                            GameObject spawnFruit = Instantiate(target, new Vector3(column, row, 0.9f), Quaternion.identity) as GameObject;
+                            GameObject spawnFruit = Instantiate(target, new Vector3(column, row, 0.9f), Quaternion.identity);
                             Fruit fruit = spawnFruit.GetComponent<Fruit>();
                             fruit.column = column;
                             fruit.row = row;
@@ -1026,7 +1022,7 @@ public class GameManager : MonoBehaviour {
                                 fanPrefab = Resources.Load("Sprites/Fan") as GameObject;
                             }
 
-                            GameObject fan = Instantiate(fanPrefab, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+                            GameObject fan = Instantiate(fanPrefab, new Vector3(column, row, 1f), Quaternion.identity);
                             Fan fanComponent = fan.GetComponent<Fan>();
                             fanComponent.column = column;
                             fanComponent.row = row;
@@ -1048,7 +1044,7 @@ public class GameManager : MonoBehaviour {
                                 fanSwitchPrefab = Resources.Load("Sprites/FanSwitch") as GameObject;
                             }
 
-                            GameObject fanSwitch = Instantiate(fanSwitchPrefab, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+                            GameObject fanSwitch = Instantiate(fanSwitchPrefab, new Vector3(column, row, 1f), Quaternion.identity);
                             FanSwitch fanSwitchComponent = fanSwitch.GetComponent<FanSwitch>();
                             fanSwitchComponent.column = column;
                             fanSwitchComponent.row = row;
@@ -1058,7 +1054,7 @@ public class GameManager : MonoBehaviour {
                         }
                         else if(level.getLevelMapItemAtLocation(column, row) == 50)
                         {
-                            GameObject pumpkin = Instantiate(pumpkinPrefab, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+                            GameObject pumpkin = Instantiate(pumpkinPrefab, new Vector3(column, row, 1f), Quaternion.identity);
                             Pumpkin pumpkinComponent = pumpkin.GetComponent<Pumpkin>();
                             pumpkinComponent.column = column;
                             pumpkinComponent.row = row;
@@ -1071,7 +1067,7 @@ public class GameManager : MonoBehaviour {
                                 AngryWallPrefab = Resources.Load("Sprites/AngryWall") as GameObject;
                             }
 
-                            GameObject angryWall = Instantiate(AngryWallPrefab, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+                            GameObject angryWall = Instantiate(AngryWallPrefab, new Vector3(column, row, 1f), Quaternion.identity);
                             AngryWall angryWallComponent = angryWall.GetComponent<AngryWall>();
                             angryWallComponent.column = column;
                             angryWallComponent.row = row;
@@ -1084,7 +1080,7 @@ public class GameManager : MonoBehaviour {
                                 AngryStonePrefab = Resources.Load("Sprites/AngryStone") as GameObject;
                             }
 
-                            GameObject angryStone = Instantiate(AngryStonePrefab, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+                            GameObject angryStone = Instantiate(AngryStonePrefab, new Vector3(column, row, 1f), Quaternion.identity);
                             AngryStone angryStoneComponent = angryStone.GetComponent<AngryStone>();
                             angryStoneComponent.column = column;
                             angryStoneComponent.row = row;
@@ -1097,7 +1093,7 @@ public class GameManager : MonoBehaviour {
                                 SpiderPrefab = Resources.Load("Sprites/Spider") as GameObject;
                             }
 
-                            GameObject spider = Instantiate(SpiderPrefab, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+                            GameObject spider = Instantiate(SpiderPrefab, new Vector3(column, row, 1f), Quaternion.identity);
                             Spider spiderComponent = spider.GetComponent<Spider>();
                             spiderComponent.column = column;
                             spiderComponent.row = row;
@@ -1110,7 +1106,7 @@ public class GameManager : MonoBehaviour {
                                 RedSpiderPrefab = Resources.Load("Sprites/RedSpider") as GameObject;
                             }
 
-                            GameObject spider = Instantiate(RedSpiderPrefab, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+                            GameObject spider = Instantiate(RedSpiderPrefab, new Vector3(column, row, 1f), Quaternion.identity);
                             Spider spiderComponent = spider.GetComponent<Spider>();
                             spiderComponent.column = column;
                             spiderComponent.row = row;
@@ -1124,7 +1120,7 @@ public class GameManager : MonoBehaviour {
                                 TarantulaPrefab = Resources.Load("Sprites/Tarantula") as GameObject;
                             }
 
-                            GameObject spider = Instantiate(TarantulaPrefab, new Vector3(column, row, 0.6f), Quaternion.identity) as GameObject;
+                            GameObject spider = Instantiate(TarantulaPrefab, new Vector3(column, row, 0.6f), Quaternion.identity);
                             Tarantula spiderComponent = spider.GetComponent<Tarantula>();
                             spiderComponent.column = column;
                             spiderComponent.row = row;
@@ -1282,7 +1278,7 @@ public class GameManager : MonoBehaviour {
 
                 // Creatures spawned from a sprite name mostly leave the cell as plain code 1.
                 // Creatures that stay in the grid keep their own code.
-                Fish = Instantiate(GhostPrefab, new Vector3(col, row, 0.6f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(GhostPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
                 Ghost GhostScript = Fish.GetComponent<Ghost>();
                 GhostScript.column = col;
                 GhostScript.row = row;
@@ -1294,7 +1290,7 @@ public class GameManager : MonoBehaviour {
                     BlackGhostPrefab = Resources.Load("Sprites/BlackGhost") as GameObject;
                 }
 
-                Fish = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity);
                 BlackGhost ghostScript1 = Fish.GetComponent<BlackGhost>();
                 ghostScript1.column = col;
                 ghostScript1.row = row;
@@ -1306,7 +1302,7 @@ public class GameManager : MonoBehaviour {
                     BlackGhostPrefab = Resources.Load("Sprites/BlackGhost") as GameObject;
                 }
 
-                Fish = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity);
                 BlackGhost ghostScript2 = Fish.GetComponent<BlackGhost>();
                 ghostScript2.column = col;
                 ghostScript2.row = row;
@@ -1314,7 +1310,7 @@ public class GameManager : MonoBehaviour {
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
             case "Web":
-                Fish = Instantiate(WebPrefab, new Vector3(col, row, 0.65f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(WebPrefab, new Vector3(col, row, 0.65f), Quaternion.identity);
                 Web webScript = Fish.GetComponent<Web>();
                 webScript.column = col;
                 webScript.row = row;
@@ -1329,7 +1325,7 @@ public class GameManager : MonoBehaviour {
                     WitchPrefab = Resources.Load("Sprites/Witch") as GameObject;
                 }
 
-                Fish = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity);
                 Witch WitchScript = Fish.GetComponent<Witch>();
                 WitchScript.column = col;
                 WitchScript.row = row;
@@ -1342,7 +1338,7 @@ public class GameManager : MonoBehaviour {
                     WitchPrefab = Resources.Load("Sprites/Witch") as GameObject;
                 }
 
-                Fish = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity);
                 Witch WitchScript1 = Fish.GetComponent<Witch>();
                 WitchScript1.column = col;
                 WitchScript1.row = row;
@@ -1355,7 +1351,7 @@ public class GameManager : MonoBehaviour {
                     ClamPrefab = Resources.Load("Sprites/Clam") as GameObject;
                 }
 
-                Fish = Instantiate(ClamPrefab, new Vector3(col, row, 1f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(ClamPrefab, new Vector3(col, row, 1f), Quaternion.identity);
                 Clam ClamScript = Fish.GetComponent<Clam>();
                 ClamScript.column = col;
                 ClamScript.row = row;
@@ -1368,7 +1364,7 @@ public class GameManager : MonoBehaviour {
                     SeaShellPrefab = Resources.Load("Sprites/SeaShell") as GameObject;
                 }
 
-                Fish = Instantiate(SeaShellPrefab, new Vector3(col, row, 1f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(SeaShellPrefab, new Vector3(col, row, 1f), Quaternion.identity);
                 SeaShell SeaShellScript = Fish.GetComponent<SeaShell>();
                 SeaShellScript.column = col;
                 SeaShellScript.row = row;
@@ -1381,7 +1377,7 @@ public class GameManager : MonoBehaviour {
                     CoralPrefab = Resources.Load("Sprites/Coral") as GameObject;
                 }
 
-                Fish = Instantiate(CoralPrefab, new Vector3(col, row, 1f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(CoralPrefab, new Vector3(col, row, 1f), Quaternion.identity);
                 Coral CoralScript = Fish.GetComponent<Coral>();
                 CoralScript.column = col;
                 CoralScript.row = row;
@@ -1394,7 +1390,7 @@ public class GameManager : MonoBehaviour {
                     StarFishPrefab = Resources.Load("Sprites/StarFish") as GameObject;
                 }
 
-                Fish = Instantiate(StarFishPrefab, new Vector3(col, row, 0.6f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(StarFishPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
                 StarFish FishScript = Fish.GetComponent<StarFish>();
                 FishScript.column = col;
                 FishScript.row = row;
@@ -1407,7 +1403,7 @@ public class GameManager : MonoBehaviour {
                     SeaHorsePrefab = Resources.Load("Sprites/SeaHorse") as GameObject;
                 }
 
-                Fish = Instantiate(SeaHorsePrefab, new Vector3(col, row, 0.6f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(SeaHorsePrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
                 SeaHorse FishScript1 = Fish.GetComponent<SeaHorse>();
                 FishScript1.column = col;
                 FishScript1.row = row;
@@ -1419,7 +1415,7 @@ public class GameManager : MonoBehaviour {
                     MysteryCratePrefab = Resources.Load("Sprites/MysteryCrate") as GameObject;
                 }
 
-                Fish = Instantiate(MysteryCratePrefab, new Vector3(col, row, 1f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(MysteryCratePrefab, new Vector3(col, row, 1f), Quaternion.identity);
                 MysteryCrate FishScript2 = Fish.GetComponent<MysteryCrate>();
                 FishScript2.column = col;
                 FishScript2.row = row;
@@ -1432,7 +1428,7 @@ public class GameManager : MonoBehaviour {
                     CrabPrefab = Resources.Load("Sprites/Crab") as GameObject;
                 }
 
-                Fish = Instantiate(CrabPrefab, new Vector3(col, row, 0.6f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(CrabPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
                 Crab FishScript3 = Fish.GetComponent<Crab>();
                 FishScript3.column = col;
                 FishScript3.row = row;
@@ -1445,7 +1441,7 @@ public class GameManager : MonoBehaviour {
                     PuffFishPrefab = Resources.Load("Sprites/PuffFish") as GameObject;
                 }
 
-                Fish = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity);
                 PuffFish FishScript4 = Fish.GetComponent<PuffFish>();
                 FishScript4.column = col;
                 FishScript4.row = row;
@@ -1462,7 +1458,7 @@ public class GameManager : MonoBehaviour {
                     PuffFishPrefab = Resources.Load("Sprites/PuffFish") as GameObject;
                 }
 
-                Fish = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity) as GameObject;
+                Fish = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity);
                 PuffFish FishScript5 = Fish.GetComponent<PuffFish>();
                 FishScript5.column = col;
                 FishScript5.row = row;
@@ -1480,7 +1476,7 @@ public class GameManager : MonoBehaviour {
             GlassPrefab = Resources.Load("Sprites/Glass") as GameObject;
         }
 
-        GameObject glass = Instantiate(GlassPrefab, new Vector3(column, row, 0.9f), Quaternion.identity) as GameObject;
+        GameObject glass = Instantiate(GlassPrefab, new Vector3(column, row, 0.9f), Quaternion.identity);
         Glass glassComponent = glass.GetComponent<Glass>();
         glassComponent.column = column;
         glassComponent.row = row;
@@ -1526,7 +1522,7 @@ public class GameManager : MonoBehaviour {
                 break;
         }
 
-        GameObject brick = Instantiate(PrefabToUse, new Vector3(column, row, 0.9f), Quaternion.identity) as GameObject;
+        GameObject brick = Instantiate(PrefabToUse, new Vector3(column, row, 0.9f), Quaternion.identity);
         Brick brickComponent = brick.GetComponent<Brick>();
         brickComponent.column = column;
         brickComponent.row = row;
@@ -1591,7 +1587,7 @@ public class GameManager : MonoBehaviour {
 
         if (PrefabToUse != null)
         {
-            GameObject brick = Instantiate(PrefabToUse, new Vector3(column, row, 0.9f), Quaternion.identity) as GameObject;
+            GameObject brick = Instantiate(PrefabToUse, new Vector3(column, row, 0.9f), Quaternion.identity);
             Brick brickComponent = brick.GetComponent<Brick>();
             brickComponent.column = column;
             brickComponent.row = row;
@@ -1608,7 +1604,7 @@ public class GameManager : MonoBehaviour {
             IcePrefab = Resources.Load("Sprites/IceCube") as GameObject;
         }
 
-        GameObject ice = Instantiate(IcePrefab, new Vector3(column, row, 0.9f), Quaternion.identity) as GameObject;
+        GameObject ice = Instantiate(IcePrefab, new Vector3(column, row, 0.9f), Quaternion.identity);
         IceCube iceComponent = ice.GetComponent<IceCube>();
         iceComponent.column = column;
         iceComponent.row = row;
@@ -1619,7 +1615,7 @@ public class GameManager : MonoBehaviour {
 
     void addPuzzle(int column, int row, int index)
     {
-        GameObject puzzle = Instantiate(Resources.Load("Sprites/Puzzle") as GameObject, new Vector3(column, row, 1f), Quaternion.identity) as GameObject;
+        GameObject puzzle = Instantiate(Resources.Load("Sprites/Puzzle") as GameObject, new Vector3(column, row, 1f), Quaternion.identity);
         Puzzle puzzleComponent = puzzle.GetComponent<Puzzle>();
         puzzleComponent.index = index;
         puzzleComponent.column = column;
@@ -2248,7 +2244,7 @@ public class GameManager : MonoBehaviour {
 			y = (fruit.row - ruby.row) / 2f + ruby.row;
 		}
 
-		GameObject obj = Instantiate (RubyBeamEffect, new Vector3(x, y, 0.99f), Quaternion.Euler (new Vector3 (0f, 0f, deg))) as GameObject;
+		GameObject obj = Instantiate (RubyBeamEffect, new Vector3(x, y, 0.99f), Quaternion.Euler (new Vector3 (0f, 0f, deg)));
 		obj.tag = fruit.tag;
         // The beam is stretched to the ruby-to-fruit distance, and the UV scale follows it at one
         // tenth.
@@ -2338,7 +2334,7 @@ public class GameManager : MonoBehaviour {
 
         if (matches.Count > 0)
         {
-            hits += Mathf.FloorToInt(Mathf.Clamp(matches[0].Count - 3, 0, 3));
+            hits += Mathf.Clamp(matches[0].Count - 3, 0, 3);
         }
 
         bool rubyCreated = false;
@@ -2813,12 +2809,12 @@ public class GameManager : MonoBehaviour {
             Fruit fruitComponent;
             if (CustomFruit)
             {
-                GameObject fruit1 = Instantiate(fruit, transform.position, Quaternion.identity) as GameObject;
+                GameObject fruit1 = Instantiate(fruit, transform.position, Quaternion.identity);
                 fruitComponent = fruit1.GetComponent<Fruit>();
             }
             else
             {
-                fruitComponent = PoolManager.getInstance().getFruit(fruit.tag) as Fruit;
+                fruitComponent = PoolManager.getInstance().getFruit(fruit.tag);
             }
 
             // If the juice and jug intervals both divide the counter, the jug wins because it is
@@ -2856,7 +2852,7 @@ public class GameManager : MonoBehaviour {
         {
             // Random.Range with integers excludes the upper bound, so Fish1 to Fish3 are used. The
             // fish starts off-screen at x -5, on a row between 0 and rows - 2.
-            GameObject fish = Instantiate(Resources.Load("Sprites/Fish" + Random.Range(1, 4)) as GameObject, new Vector3(-5, Random.Range(0, level.GetRows() - 1), 0.35f), Quaternion.identity) as GameObject;
+            GameObject fish = Instantiate(Resources.Load("Sprites/Fish" + Random.Range(1, 4)) as GameObject, new Vector3(-5, Random.Range(0, level.GetRows() - 1), 0.35f), Quaternion.identity);
             ActiveFish = fish.GetComponent<Fish>();
         }
     }

@@ -42,21 +42,21 @@ public class Glass: MonoBehaviour
         Vector3 pos = new Vector3 (transform.position.x, transform.position.y, 0.8f);
         if (ChainBreakEffectPrefab)
         {
-            GameObject EffectObj = Instantiate (ChainBreakEffectPrefab, pos, Quaternion.identity) as GameObject;
+            GameObject EffectObj = Instantiate (ChainBreakEffectPrefab, pos, Quaternion.identity);
             EffectObj.GetComponent<Renderer> ().enabled = false;
             ChainBreakAnimation = EffectObj.GetComponent<UVAnimation> ();
             ChainBreakAnimation.Paused = true;
         }
         if (HardGlassHitEffectPrefab)
         {
-            GameObject EffectObj = Instantiate (HardGlassHitEffectPrefab, pos, Quaternion.identity) as GameObject;
+            GameObject EffectObj = Instantiate (HardGlassHitEffectPrefab, pos, Quaternion.identity);
             EffectObj.GetComponent<Renderer> ().enabled = false;
             HardGlassAnimation = EffectObj.GetComponent<UVAnimation> ();
             HardGlassAnimation.Paused = true;
         }
         if (GlassDestroyEffectPrefab)
         {
-            GameObject EffectObj = Instantiate (GlassDestroyEffectPrefab, pos, Quaternion.identity) as GameObject;
+            GameObject EffectObj = Instantiate (GlassDestroyEffectPrefab, pos, Quaternion.identity);
             EffectObj.GetComponent<Renderer> ().enabled = false;
             DestroyAnimation = EffectObj.GetComponent<UVAnimation> ();
             DestroyAnimation.Paused = true;

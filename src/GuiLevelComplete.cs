@@ -188,9 +188,9 @@ public class GuiLevelComplete : MonoBehaviour {
 		int movesLeft=manager.getLevel().getMoves();
 		// Each remaining second is worth 0.5% of the score goal, or 1% when the level has no move
 		// limit (max moves -1); goal 1000 gives 5 or 10 per second.
-		float secondScore= Mathf.FloorToInt(((float)manager.getLevel().getScoreGoal()*0.005f));
+		float secondScore= Mathf.FloorToInt(manager.getLevel().getScoreGoal()*0.005f);
 		if(manager.getLevel().getMaxMoves()==-1)
-		secondScore= Mathf.FloorToInt(((float)manager.getLevel().getScoreGoal()*0.01f));
+		secondScore= Mathf.FloorToInt(manager.getLevel().getScoreGoal()*0.01f);
 		
 		// Integer division: goal 1000 and 20 max moves gives 2000/22 = 90 per move, or 3000/22 =
 		// 136 when there is no time limit.
@@ -279,7 +279,7 @@ public class GuiLevelComplete : MonoBehaviour {
 
         if (ShowRateWindow)
         {
-            GameObject rateObj = (GameObject)Instantiate(RateUsPrefab, transform.position, Quaternion.identity);
+            GameObject rateObj = Instantiate(RateUsPrefab, transform.position, Quaternion.identity);
             // Waits until the rating prefab destroys itself before showing the Continue sign.
             while (rateObj)
             {
@@ -288,7 +288,7 @@ public class GuiLevelComplete : MonoBehaviour {
         }
         else if (LevelFactory.lastUnlockedLevel % 20 == 0 && manager.getLevel().getLevel() >= 1 && LevelFactory.TotalPurchases == 0 && LevelFactory.AllowRemoveAds)
         {
-            GameObject removeAdsObj = (GameObject)Instantiate(RemoveAdsPrefab, transform.position, Quaternion.identity);
+            GameObject removeAdsObj = Instantiate(RemoveAdsPrefab, transform.position, Quaternion.identity);
             while (removeAdsObj)
             {
                 yield return new WaitForSeconds(0.5f);

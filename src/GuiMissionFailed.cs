@@ -58,7 +58,7 @@ public class GuiMissionFailed : MonoBehaviour {
 
         // Board fills 90% of width at texture aspect, shrunk to at most 45% of screen height
         // keeping the same ratio.
-        float boardWidth = ((float)Screen.width * 0.9f);
+        float boardWidth = Screen.width * 0.9f;
         float boardHeight = boardWidth * Board.height / Board.width;
 
         if (boardHeight > Screen.height * 0.45f)
@@ -215,7 +215,7 @@ public class GuiMissionFailed : MonoBehaviour {
                 {
                     SoundManager.current.PlayClickSound();
                     // Not enough rubies opens the shop, which hides this board until closed.
-                    GameObject shopGameObject = (GameObject)Instantiate(Resources.Load("Prefabs/Shop") as GameObject, transform.position, Quaternion.identity);
+                    Instantiate(Resources.Load("Prefabs/Shop") as GameObject, transform.position, Quaternion.identity);
                 }
             }
         }

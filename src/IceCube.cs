@@ -48,12 +48,12 @@ public class IceCube: MonoBehaviour
             freezeTime = 6 + (5 - manager.getLevel().getDifficulty());
         }
         Vector3 pos = new Vector3(transform.position.x, transform.position.y, 0.8f);
-        GameObject EffectObj = Instantiate(DestroyEffectPrefab, pos, Quaternion.identity) as GameObject;
+        GameObject EffectObj = Instantiate(DestroyEffectPrefab, pos, Quaternion.identity);
         EffectObj.SetActive(false);
         DestroyEffectAnim = EffectObj.GetComponent<UVAnimation>();
         DestroyEffectAnim.Paused = true;
 
-        EffectObj = Instantiate(AngryIceDestroyEffect, pos, Quaternion.identity) as GameObject;
+        EffectObj = Instantiate(AngryIceDestroyEffect, pos, Quaternion.identity);
         EffectObj.SetActive(false);
         AngryIceDestroyEffectAnim = EffectObj.GetComponent<UVAnimation>();
         AngryIceDestroyEffectAnim.Paused = true;

@@ -153,7 +153,7 @@ public class SettingsUI : MonoBehaviour
 
     void UpdateVolumeBars()
     {
-        float count = Mathf.Ceil((float)(LevelFactory.SoundVolume / 20));
+        float count = Mathf.Ceil(LevelFactory.SoundVolume / 20);
         for (int c = 0; c < SoundVolumes.Length; c++)
         {
             if (c < count)
@@ -162,7 +162,7 @@ public class SettingsUI : MonoBehaviour
                 SoundVolumes[c].SetActive(false);
 
         }
-        count = Mathf.Ceil((float)(LevelFactory.MusicVolume / 20));
+        count = Mathf.Ceil(LevelFactory.MusicVolume / 20);
         for (int c = 0; c < MusicVolumes.Length; c++)
         {
             if (c < count)

@@ -48,7 +48,7 @@ public class Spider : MonoBehaviour {
         if(HasNest)
         {
             // The nest sits behind the spider at z 1.01 and absorbs the first hit.
-            NestObject = Instantiate(WebNestPrefab, new Vector3(this.transform.position.x, this.transform.position.y, (float)1.01), Quaternion.identity) as GameObject;
+            NestObject = Instantiate(WebNestPrefab, new Vector3(this.transform.position.x, this.transform.position.y, 1.01f), Quaternion.identity);
         }
 
         // Higher difficulty shortens the interval. At difficulty 3 the delay is 7 - 3 + 8 = 12
@@ -76,7 +76,7 @@ public class Spider : MonoBehaviour {
             xMoveSize = Mathf.Abs(transform.position.x - column) / 50.0f;
             yMoveSize = Mathf.Abs(transform.position.y - row) / 50.0f;
 
-            distance = Mathf.Abs(Vector3.Distance(transform.position, new Vector3((float)column, (float)row, (float)0.64)));
+            distance = Mathf.Abs(Vector3.Distance(transform.position, new Vector3(column, row, 0.64f)));
             // The target is marked 55 and the old tile is set back to 1 before the spider moves,
             // so the grid already reflects the jump.
             manager.getLevel().setLevelMapItemAtLocation(column, row, 55);
@@ -115,7 +115,7 @@ public class Spider : MonoBehaviour {
                 Jump(randomFruit);
             } else
             {
-                GameObject NewWeb = Instantiate(WebPrefab, new Vector3(this.transform.position.x, this.transform.position.y, (float)1.01), Quaternion.identity) as GameObject;
+                GameObject NewWeb = Instantiate(WebPrefab, new Vector3(this.transform.position.x, this.transform.position.y, 1.01f), Quaternion.identity);
                 Web scr = NewWeb.GetComponent<Web>();
                 scr.column = randomFruit.column;
                 scr.row = randomFruit.row;
@@ -134,7 +134,7 @@ public class Spider : MonoBehaviour {
     {
         while (transform.position.x != column || transform.position.y != row)
         {
-            Vector3 newPosition = new Vector3(transform.position.x, transform.position.y, (float)0.64);
+            Vector3 newPosition = new Vector3(transform.position.x, transform.position.y, 0.64f);
 
             if (transform.position.x < column)
             {
@@ -167,7 +167,7 @@ public class Spider : MonoBehaviour {
             }
             transform.position = newPosition;
 
-            float newDistance = Vector3.Distance(transform.position, new Vector3((float)column, (float)row, (float)0.64));
+            float newDistance = Vector3.Distance(transform.position, new Vector3(column, row, 0.64f));
             Vector3 chgScale = transform.localScale;
             // The scale rises to 1 + distance/2 at the midpoint and falls back to 1 on landing,
             // which reads as an arc.
