@@ -84,9 +84,9 @@ public class GameManager : MonoBehaviour {
         instance = this;
         // The object needs at least three AudioSources: index 0 plays the music, 1 the heartbeat
         // and 2 the fan.
-        AudioSource[] AS = GetComponents<AudioSource>();
-        HeartBeatSound = AS[1];
-        FanSound = AS[2];
+        AudioSource[] audioSources = GetComponents<AudioSource>();
+        HeartBeatSound = audioSources[1];
+        FanSound = audioSources[2];
     }
 
     // Use this for initialization
@@ -134,18 +134,18 @@ public class GameManager : MonoBehaviour {
 
         if (GameStatus == GameStatusList.Paused)
         {
-            var musicPlaying = GetComponent<AudioSource>();
-            if (musicPlaying.isPlaying)
+            var music = GetComponent<AudioSource>();
+            if (music.isPlaying)
             {
-                musicPlaying.Stop();
+                music.Stop();
             }
         }
         else if (GameStatus == GameStatusList.Ready && allowMove)
         {
-            var musicPlaying = GetComponent<AudioSource>();
-            if (!musicPlaying.isPlaying)
+            var music = GetComponent<AudioSource>();
+            if (!music.isPlaying)
             {
-                musicPlaying.Play();
+                music.Play();
             }
 
             if (getLevel().getMaxTimeLimit() > -1f)
@@ -556,10 +556,10 @@ public class GameManager : MonoBehaviour {
 
             if (DrawText)
             {
-                Rect textRect1 = new Rect(Screen.width * 0.188f, TopBarRect.height * 0.5f, Screen.width * 0.1f, Screen.width * 0.06f);
+                Rect movesRect = new Rect(Screen.width * 0.188f, TopBarRect.height * 0.5f, Screen.width * 0.1f, Screen.width * 0.06f);
                 MessageStyle.normal.textColor = Color.white;
-                GUI.Label(new Rect(textRect1.x + 1, textRect1.y + 1, textRect1.width, textRect1.height), getLevel().getMoves().ToString(), MessageStyle);
-                GUI.Label(new Rect(textRect1.x + 2, textRect1.y + 2, textRect1.width, textRect1.height), getLevel().getMoves().ToString(), MessageStyle);
+                GUI.Label(new Rect(movesRect.x + 1, movesRect.y + 1, movesRect.width, movesRect.height), getLevel().getMoves().ToString(), MessageStyle);
+                GUI.Label(new Rect(movesRect.x + 2, movesRect.y + 2, movesRect.width, movesRect.height), getLevel().getMoves().ToString(), MessageStyle);
                 if (level.getMoves() <= 5)
                 {
                     MessageStyle.normal.textColor = Color.red;
@@ -568,7 +568,7 @@ public class GameManager : MonoBehaviour {
                 {
                     MessageStyle.normal.textColor = Color.black;
                 }
-                GUI.Label(textRect1, getLevel().getMoves().ToString(), MessageStyle);
+                GUI.Label(movesRect, getLevel().getMoves().ToString(), MessageStyle);
             }
         }
 
@@ -594,12 +594,12 @@ public class GameManager : MonoBehaviour {
 
                 if (DrawText)
                 {
-                    Rect textRect2 = new Rect(Screen.width * 0.14f, TopBarRect.height * 0.1f, Screen.width * 0.16f, Screen.width * 0.1f);
+                    Rect timeRect = new Rect(Screen.width * 0.14f, TopBarRect.height * 0.1f, Screen.width * 0.16f, Screen.width * 0.1f);
                     MessageStyle.normal.textColor = Color.yellow;
-                    GUI.Label(new Rect(textRect2.x + 1, textRect2.y + 1, textRect2.width, textRect2.height), Mathf.FloorToInt(getLevel().getTimeLimit()).ToString(), MessageStyle);
-                    GUI.Label(new Rect(textRect2.x + 2, textRect2.y + 2, textRect2.width, textRect2.height), Mathf.FloorToInt(getLevel().getTimeLimit()).ToString(), MessageStyle);
+                    GUI.Label(new Rect(timeRect.x + 1, timeRect.y + 1, timeRect.width, timeRect.height), Mathf.FloorToInt(getLevel().getTimeLimit()).ToString(), MessageStyle);
+                    GUI.Label(new Rect(timeRect.x + 2, timeRect.y + 2, timeRect.width, timeRect.height), Mathf.FloorToInt(getLevel().getTimeLimit()).ToString(), MessageStyle);
                     MessageStyle.normal.textColor = Color.red;
-                    GUI.Label(textRect2, Mathf.FloorToInt(getLevel().getTimeLimit()).ToString(), MessageStyle);
+                    GUI.Label(timeRect, Mathf.FloorToInt(getLevel().getTimeLimit()).ToString(), MessageStyle);
                 }
             }
             else
@@ -609,12 +609,12 @@ public class GameManager : MonoBehaviour {
                     HeartBeatSound.Stop();
                 }
                 MessageStyle.fontSize = Util.getFontSize(Util.FontSizeMode.Big);
-                Rect textRect3 = new Rect(Screen.width * 0.14f, Screen.height * 0.02f, Screen.width * 0.16f, Screen.width * 0.1f);
+                Rect timeRect = new Rect(Screen.width * 0.14f, Screen.height * 0.02f, Screen.width * 0.16f, Screen.width * 0.1f);
                 MessageStyle.normal.textColor = Color.white;
-                GUI.Label(new Rect(textRect3.x + 1, textRect3.y + 1, textRect3.width, textRect3.height), LevelFactory.FormatTime(getLevel().getTimeLimit()), MessageStyle);
-                GUI.Label(new Rect(textRect3.x + 2, textRect3.y + 2, textRect3.width, textRect3.height), LevelFactory.FormatTime(getLevel().getTimeLimit()), MessageStyle);
+                GUI.Label(new Rect(timeRect.x + 1, timeRect.y + 1, timeRect.width, timeRect.height), LevelFactory.FormatTime(getLevel().getTimeLimit()), MessageStyle);
+                GUI.Label(new Rect(timeRect.x + 2, timeRect.y + 2, timeRect.width, timeRect.height), LevelFactory.FormatTime(getLevel().getTimeLimit()), MessageStyle);
                 MessageStyle.normal.textColor = Color.black;
-                GUI.Label(textRect3, LevelFactory.FormatTime(getLevel().getTimeLimit()), MessageStyle);
+                GUI.Label(timeRect, LevelFactory.FormatTime(getLevel().getTimeLimit()), MessageStyle);
             }
         }
 
@@ -1234,7 +1234,7 @@ public class GameManager : MonoBehaviour {
 
     public void AddSprite(string spriteName, int col, int row, bool childStart = false)
     {
-        GameObject Fish = null;
+        GameObject spriteObject = null;
 
         switch (spriteName)
         {
@@ -1278,8 +1278,8 @@ public class GameManager : MonoBehaviour {
 
                 // Creatures spawned from a sprite name mostly leave the cell as plain code 1.
                 // Creatures that stay in the grid keep their own code.
-                Fish = Instantiate(GhostPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
-                Ghost GhostScript = Fish.GetComponent<Ghost>();
+                spriteObject = Instantiate(GhostPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
+                Ghost GhostScript = spriteObject.GetComponent<Ghost>();
                 GhostScript.column = col;
                 GhostScript.row = row;
                 level.setLevelMapItemAtLocation(col, row, 1);
@@ -1290,10 +1290,10 @@ public class GameManager : MonoBehaviour {
                     BlackGhostPrefab = Resources.Load("Sprites/BlackGhost") as GameObject;
                 }
 
-                Fish = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity);
-                BlackGhost ghostScript1 = Fish.GetComponent<BlackGhost>();
-                ghostScript1.column = col;
-                ghostScript1.row = row;
+                spriteObject = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity);
+                BlackGhost BlackGhostScript = spriteObject.GetComponent<BlackGhost>();
+                BlackGhostScript.column = col;
+                BlackGhostScript.row = row;
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
             case "AngryBlackGhost":
@@ -1302,19 +1302,19 @@ public class GameManager : MonoBehaviour {
                     BlackGhostPrefab = Resources.Load("Sprites/BlackGhost") as GameObject;
                 }
 
-                Fish = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity);
-                BlackGhost ghostScript2 = Fish.GetComponent<BlackGhost>();
-                ghostScript2.column = col;
-                ghostScript2.row = row;
-                ghostScript2.DropGhost = true;
+                spriteObject = Instantiate(BlackGhostPrefab, new Vector3(col, row, 0.4f), Quaternion.identity);
+                BlackGhost AngryBlackGhostScript = spriteObject.GetComponent<BlackGhost>();
+                AngryBlackGhostScript.column = col;
+                AngryBlackGhostScript.row = row;
+                AngryBlackGhostScript.DropGhost = true;
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
             case "Web":
-                Fish = Instantiate(WebPrefab, new Vector3(col, row, 0.65f), Quaternion.identity);
-                Web webScript = Fish.GetComponent<Web>();
+                spriteObject = Instantiate(WebPrefab, new Vector3(col, row, 0.65f), Quaternion.identity);
+                Web webScript = spriteObject.GetComponent<Web>();
                 webScript.column = col;
                 webScript.row = row;
-                level.setGameObjectLocation(col, row, Fish);
+                level.setGameObjectLocation(col, row, spriteObject);
                 // The web keeps code 53 so that a reshuffle, which reruns the fruit step, still
                 // counts the cell as one that needs a fruit.
                 level.setLevelMapItemAtLocation(col, row, 53);
@@ -1325,8 +1325,8 @@ public class GameManager : MonoBehaviour {
                     WitchPrefab = Resources.Load("Sprites/Witch") as GameObject;
                 }
 
-                Fish = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity);
-                Witch WitchScript = Fish.GetComponent<Witch>();
+                spriteObject = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity);
+                Witch WitchScript = spriteObject.GetComponent<Witch>();
                 WitchScript.column = col;
                 WitchScript.row = row;
                 WitchScript.IsAngry = false;
@@ -1338,11 +1338,11 @@ public class GameManager : MonoBehaviour {
                     WitchPrefab = Resources.Load("Sprites/Witch") as GameObject;
                 }
 
-                Fish = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity);
-                Witch WitchScript1 = Fish.GetComponent<Witch>();
-                WitchScript1.column = col;
-                WitchScript1.row = row;
-                WitchScript1.IsAngry = true;
+                spriteObject = Instantiate(WitchPrefab, new Vector3(col, row, 0.5f), Quaternion.identity);
+                Witch AngryWitchScript = spriteObject.GetComponent<Witch>();
+                AngryWitchScript.column = col;
+                AngryWitchScript.row = row;
+                AngryWitchScript.IsAngry = true;
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
             case "Clam":
@@ -1351,11 +1351,11 @@ public class GameManager : MonoBehaviour {
                     ClamPrefab = Resources.Load("Sprites/Clam") as GameObject;
                 }
 
-                Fish = Instantiate(ClamPrefab, new Vector3(col, row, 1f), Quaternion.identity);
-                Clam ClamScript = Fish.GetComponent<Clam>();
+                spriteObject = Instantiate(ClamPrefab, new Vector3(col, row, 1f), Quaternion.identity);
+                Clam ClamScript = spriteObject.GetComponent<Clam>();
                 ClamScript.column = col;
                 ClamScript.row = row;
-                level.setGameObjectLocation(col, row, Fish);
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 63);
                 break;
             case "SeaShell":
@@ -1364,11 +1364,11 @@ public class GameManager : MonoBehaviour {
                     SeaShellPrefab = Resources.Load("Sprites/SeaShell") as GameObject;
                 }
 
-                Fish = Instantiate(SeaShellPrefab, new Vector3(col, row, 1f), Quaternion.identity);
-                SeaShell SeaShellScript = Fish.GetComponent<SeaShell>();
+                spriteObject = Instantiate(SeaShellPrefab, new Vector3(col, row, 1f), Quaternion.identity);
+                SeaShell SeaShellScript = spriteObject.GetComponent<SeaShell>();
                 SeaShellScript.column = col;
                 SeaShellScript.row = row;
-                level.setGameObjectLocation(col, row, Fish);
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 64);
                 break;
             case "Coral":
@@ -1377,11 +1377,11 @@ public class GameManager : MonoBehaviour {
                     CoralPrefab = Resources.Load("Sprites/Coral") as GameObject;
                 }
 
-                Fish = Instantiate(CoralPrefab, new Vector3(col, row, 1f), Quaternion.identity);
-                Coral CoralScript = Fish.GetComponent<Coral>();
+                spriteObject = Instantiate(CoralPrefab, new Vector3(col, row, 1f), Quaternion.identity);
+                Coral CoralScript = spriteObject.GetComponent<Coral>();
                 CoralScript.column = col;
                 CoralScript.row = row;
-                level.setGameObjectLocation(col, row, Fish);
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 65);
                 break;
             case "StarFish":
@@ -1390,11 +1390,11 @@ public class GameManager : MonoBehaviour {
                     StarFishPrefab = Resources.Load("Sprites/StarFish") as GameObject;
                 }
 
-                Fish = Instantiate(StarFishPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
-                StarFish FishScript = Fish.GetComponent<StarFish>();
-                FishScript.column = col;
-                FishScript.row = row;
-                level.setGameObjectLocation(col, row, Fish);
+                spriteObject = Instantiate(StarFishPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
+                StarFish StarFishScript = spriteObject.GetComponent<StarFish>();
+                StarFishScript.column = col;
+                StarFishScript.row = row;
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 66);
                 break;
             case "SeaHorse":
@@ -1403,10 +1403,10 @@ public class GameManager : MonoBehaviour {
                     SeaHorsePrefab = Resources.Load("Sprites/SeaHorse") as GameObject;
                 }
 
-                Fish = Instantiate(SeaHorsePrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
-                SeaHorse FishScript1 = Fish.GetComponent<SeaHorse>();
-                FishScript1.column = col;
-                FishScript1.row = row;
+                spriteObject = Instantiate(SeaHorsePrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
+                SeaHorse SeaHorseScript = spriteObject.GetComponent<SeaHorse>();
+                SeaHorseScript.column = col;
+                SeaHorseScript.row = row;
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
             case "MysteryCrate":
@@ -1415,11 +1415,11 @@ public class GameManager : MonoBehaviour {
                     MysteryCratePrefab = Resources.Load("Sprites/MysteryCrate") as GameObject;
                 }
 
-                Fish = Instantiate(MysteryCratePrefab, new Vector3(col, row, 1f), Quaternion.identity);
-                MysteryCrate FishScript2 = Fish.GetComponent<MysteryCrate>();
-                FishScript2.column = col;
-                FishScript2.row = row;
-                level.setGameObjectLocation(col, row, Fish);
+                spriteObject = Instantiate(MysteryCratePrefab, new Vector3(col, row, 1f), Quaternion.identity);
+                MysteryCrate MysteryCrateScript = spriteObject.GetComponent<MysteryCrate>();
+                MysteryCrateScript.column = col;
+                MysteryCrateScript.row = row;
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 68);
                 break;
             case "Crab":
@@ -1428,11 +1428,11 @@ public class GameManager : MonoBehaviour {
                     CrabPrefab = Resources.Load("Sprites/Crab") as GameObject;
                 }
 
-                Fish = Instantiate(CrabPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
-                Crab FishScript3 = Fish.GetComponent<Crab>();
-                FishScript3.column = col;
-                FishScript3.row = row;
-                level.setGameObjectLocation(col, row, Fish);
+                spriteObject = Instantiate(CrabPrefab, new Vector3(col, row, 0.6f), Quaternion.identity);
+                Crab CrabScript = spriteObject.GetComponent<Crab>();
+                CrabScript.column = col;
+                CrabScript.row = row;
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
             case "PuffFish":
@@ -1441,15 +1441,15 @@ public class GameManager : MonoBehaviour {
                     PuffFishPrefab = Resources.Load("Sprites/PuffFish") as GameObject;
                 }
 
-                Fish = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity);
-                PuffFish FishScript4 = Fish.GetComponent<PuffFish>();
-                FishScript4.column = col;
-                FishScript4.row = row;
+                spriteObject = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity);
+                PuffFish PuffFishScript = spriteObject.GetComponent<PuffFish>();
+                PuffFishScript.column = col;
+                PuffFishScript.row = row;
                 if (childStart)
                 {
-                    FishScript4.ChildStart = true;
+                    PuffFishScript.ChildStart = true;
                 }
-                level.setGameObjectLocation(col, row, Fish);
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
             case "PuffFishBig":
@@ -1458,12 +1458,12 @@ public class GameManager : MonoBehaviour {
                     PuffFishPrefab = Resources.Load("Sprites/PuffFish") as GameObject;
                 }
 
-                Fish = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity);
-                PuffFish FishScript5 = Fish.GetComponent<PuffFish>();
-                FishScript5.column = col;
-                FishScript5.row = row;
-                FishScript5.BigFish = true;
-                level.setGameObjectLocation(col, row, Fish);
+                spriteObject = Instantiate(PuffFishPrefab, new Vector3(col, row, 0.59f), Quaternion.identity);
+                PuffFish BigPuffFishScript = spriteObject.GetComponent<PuffFish>();
+                BigPuffFishScript.column = col;
+                BigPuffFishScript.row = row;
+                BigPuffFishScript.BigFish = true;
+                level.setGameObjectLocation(col, row, spriteObject);
                 level.setLevelMapItemAtLocation(col, row, 1);
                 break;
         }
@@ -1941,7 +1941,7 @@ public class GameManager : MonoBehaviour {
         LevelFactory.lives++;
 
         bool SpecialsExist = true;
-        Fruit noneSpecialFruit = level.getFirstItem(false);
+        Fruit plainFruit = level.getFirstItem(false);
         // Leftover special fruits are set off one by one against a plain fruit. The loop ends only
         // when none remain and the board has stayed landed across two checks 0.1 s apart.
         while (SpecialsExist)
@@ -1949,7 +1949,7 @@ public class GameManager : MonoBehaviour {
             Fruit item = level.getFirstItem(true);
             if (item)
             {
-                item.HitFruit(noneSpecialFruit, 10);
+                item.HitFruit(plainFruit, 10);
                 yield return new WaitForSeconds(0.5f);
             }
             else
@@ -2244,15 +2244,15 @@ public class GameManager : MonoBehaviour {
 			y = (fruit.row - ruby.row) / 2f + ruby.row;
 		}
 
-		GameObject obj = Instantiate (RubyBeamEffect, new Vector3(x, y, 0.99f), Quaternion.Euler (new Vector3 (0f, 0f, deg)));
-		obj.tag = fruit.tag;
+		GameObject beam = Instantiate (RubyBeamEffect, new Vector3(x, y, 0.99f), Quaternion.Euler (new Vector3 (0f, 0f, deg)));
+		beam.tag = fruit.tag;
         // The beam is stretched to the ruby-to-fruit distance, and the UV scale follows it at one
         // tenth.
         float dist = Vector3.Distance(ruby.transform.position, fruit.transform.position);
-        Vector3 scale = obj.transform.localScale;
+        Vector3 scale = beam.transform.localScale;
         scale.x = dist;
-        obj.transform.localScale = scale;
-        UVAnimation anim = obj.GetComponent<UVAnimation>();
+        beam.transform.localScale = scale;
+        UVAnimation anim = beam.GetComponent<UVAnimation>();
         anim.xScaleFactor = dist/10f;
         anim.framesPerSecond = 30f;
     }
@@ -2475,33 +2475,33 @@ public class GameManager : MonoBehaviour {
 
         HitBlock(fruit, column, row, false);
 
-        List<Vector2> v2s = new List<Vector2>();
-        v2s.Add(new Vector2(column - 1, row));
-        v2s.Add(new Vector2(column, row - 1));
-        v2s.Add(new Vector2(column + 1, row));
-        v2s.Add(new Vector2(column, row + 1));
+        List<Vector2> neighborCells = new List<Vector2>();
+        neighborCells.Add(new Vector2(column - 1, row));
+        neighborCells.Add(new Vector2(column, row - 1));
+        neighborCells.Add(new Vector2(column + 1, row));
+        neighborCells.Add(new Vector2(column, row + 1));
 
-        for(int i = 0; i < v2s.Count; i++)
+        for(int i = 0; i < neighborCells.Count; i++)
         {
-            GameObject brick = level.getGameObjectAtLocation(Mathf.FloorToInt(v2s[i].x), Mathf.FloorToInt(v2s[i].y));
+            GameObject brick = level.getGameObjectAtLocation(Mathf.FloorToInt(neighborCells[i].x), Mathf.FloorToInt(neighborCells[i].y));
 
             if(brick)
             {
-                BrickHelper bh = brick.GetComponent<BrickHelper>();
-                if(bh)
+                BrickHelper brickHelper = brick.GetComponent<BrickHelper>();
+                if(brickHelper)
                 {
-                    HitBlock(fruit, Mathf.FloorToInt(v2s[i].x), Mathf.FloorToInt(v2s[i].y), false);
+                    HitBlock(fruit, Mathf.FloorToInt(neighborCells[i].x), Mathf.FloorToInt(neighborCells[i].y), false);
                     continue;
                 }
             }
 
-            GameObject ghost = level.getGhostAtLocation(Mathf.FloorToInt(v2s[i].x), Mathf.FloorToInt(v2s[i].y));
+            GameObject ghost = level.getGhostAtLocation(Mathf.FloorToInt(neighborCells[i].x), Mathf.FloorToInt(neighborCells[i].y));
             if (ghost)
             {
-                BrickHelper bh = ghost.GetComponent<BrickHelper>();
-                if (bh)
+                BrickHelper brickHelper = ghost.GetComponent<BrickHelper>();
+                if (brickHelper)
                 {
-                    HitBlock(fruit, Mathf.FloorToInt(v2s[i].x), Mathf.FloorToInt(v2s[i].y), false);
+                    HitBlock(fruit, Mathf.FloorToInt(neighborCells[i].x), Mathf.FloorToInt(neighborCells[i].y), false);
                 }
             }
         }
@@ -2809,8 +2809,8 @@ public class GameManager : MonoBehaviour {
             Fruit fruitComponent;
             if (CustomFruit)
             {
-                GameObject fruit1 = Instantiate(fruit, transform.position, Quaternion.identity);
-                fruitComponent = fruit1.GetComponent<Fruit>();
+                GameObject newFruit = Instantiate(fruit, transform.position, Quaternion.identity);
+                fruitComponent = newFruit.GetComponent<Fruit>();
             }
             else
             {

@@ -59,46 +59,46 @@ public class Ghost : MonoBehaviour
             return;
         }
 
-        System.Collections.Generic.List<Fruit> getMoveLocations = new System.Collections.Generic.List<Fruit>();
+        System.Collections.Generic.List<Fruit> moveLocations = new System.Collections.Generic.List<Fruit>();
 
         // left
         Fruit left = manager.getLevel().getFruitAtLocation(column - 1, row);
         if (left && !manager.getLevel().getGhostAtLocation(column - 1, row) && !left.isLocked() && !left.isDestroyed())
-            getMoveLocations.Add(left);
+            moveLocations.Add(left);
 
         // right
         Fruit right = manager.getLevel().getFruitAtLocation(column + 1, row);
         if (right && !manager.getLevel().getGhostAtLocation(column + 1, row) && !right.isLocked() && !right.isDestroyed())
-            getMoveLocations.Add(right);
+            moveLocations.Add(right);
 
         // up
         Fruit up = manager.getLevel().getFruitAtLocation(column, row - 1);
         if (up && !manager.getLevel().getGhostAtLocation(column, row - 1) && !up.isLocked() && !up.isDestroyed())
-            getMoveLocations.Add(up);
+            moveLocations.Add(up);
 
         // down
         Fruit down = manager.getLevel().getFruitAtLocation(column, row + 1);
         if (down && !manager.getLevel().getGhostAtLocation(column, row + 1) && !down.isLocked() && !down.isDestroyed())
-            getMoveLocations.Add(down);
+            moveLocations.Add(down);
 
         // Fisher-Yates shuffle: each slot swaps with a random slot at or after it, so every order
         // of candidates is equally likely.
-        for (int i = 0; i < getMoveLocations.Count; i++)
+        for (int i = 0; i < moveLocations.Count; i++)
         {
-            Fruit temp = getMoveLocations[i];
-            int randomIndex = Random.Range(i, getMoveLocations.Count);
-            getMoveLocations[i] = getMoveLocations[randomIndex];
-            getMoveLocations[randomIndex] = temp;
+            Fruit temp = moveLocations[i];
+            int randomIndex = Random.Range(i, moveLocations.Count);
+            moveLocations[i] = moveLocations[randomIndex];
+            moveLocations[randomIndex] = temp;
         }
 
-        for(int i = 0; i < getMoveLocations.Count; i++)
+        for(int i = 0; i < moveLocations.Count; i++)
         {
-            Fruit temp = getMoveLocations[i];
+            Fruit temp = moveLocations[i];
             if(temp)
             {
                 // Avoids stepping straight back to the tile just left unless it is the only
                 // option.
-                if (temp.column != lastPosX || temp.row != lastPosY || getMoveLocations.Count == 1) {
+                if (temp.column != lastPosX || temp.row != lastPosY || moveLocations.Count == 1) {
                     if (!temp.isLocked() && !temp.isDestroyed() && !manager.getLevel().getGhostAtLocation(temp.column, temp.row))
                     {
                         isMoving = true;
@@ -265,18 +265,18 @@ public class Ghost : MonoBehaviour
     {
         for (int i = 0; i < 10; i++)
         {
-            Vector3 tempPos = transform.localScale;
+            Vector3 scale = transform.localScale;
             // Y is set from X so the sprite stays square. Ten frames up and ten down return it to
             // its starting size.
-            tempPos.x = tempPos.y = tempPos.x + 0.05f;
-            transform.localScale = tempPos;
+            scale.x = scale.y = scale.x + 0.05f;
+            transform.localScale = scale;
             yield return null;
         }
         for (int i = 0; i < 10; i++)
         {
-            Vector3 tempPos = transform.localScale;
-            tempPos.x = tempPos.y = tempPos.x - 0.05f;
-            transform.localScale = tempPos;
+            Vector3 scale = transform.localScale;
+            scale.x = scale.y = scale.x - 0.05f;
+            transform.localScale = scale;
             yield return null;
         }
         yield return null;

@@ -326,20 +326,20 @@ public class GuiLevelComplete : MonoBehaviour {
         levelResult.seconds=Mathf.FloorToInt(manager.getLevel().getTimeLimit());
         levelResult.stars=starCount;
 
-        LevelResult lastLevel = LevelFactory.GetLevelResult(manager.getLevel().getLevel());
+        LevelResult savedResult = LevelFactory.GetLevelResult(manager.getLevel().getLevel());
 
         // Completing the last locked level marks the next level for the unlock effect on the map.
         if (LevelFactory.getLastLockedLevel() == levelResult.levelNumber)
         {
             LevelFactory.UnlockEffectLevel = levelResult.levelNumber + 1;
         }
-        if (lastLevel.levelNumber == levelResult.levelNumber)
+        if (savedResult.levelNumber == levelResult.levelNumber)
         {
-            if (lastLevel.stars < levelResult.stars)
+            if (savedResult.stars < levelResult.stars)
             {
                 LevelFactory.SaveLevelResult(levelResult, true);
             }
-            else if (lastLevel.stars == levelResult.stars && lastLevel.score < levelResult.score)
+            else if (savedResult.stars == levelResult.stars && savedResult.score < levelResult.score)
             {
                 LevelFactory.SaveLevelResult(levelResult,true);
             }

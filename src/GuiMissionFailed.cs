@@ -181,20 +181,20 @@ public class GuiMissionFailed : MonoBehaviour {
             //Show skip Confirm
 
             GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height),GrayBackground,ScaleMode.StretchToFill,true);
-            Rect sourceRect = new Rect(Screen.width * 0.1f, Screen.height * 0.2f, Screen.width * 0.8f, Screen.height * 0.5f);
-            sourceRect.height = (sourceRect.width * SkipLevelConfirm.height) / SkipLevelConfirm.width;
-            sourceRect.y = (Screen.height-sourceRect.height)/2;
+            Rect confirmRect = new Rect(Screen.width * 0.1f, Screen.height * 0.2f, Screen.width * 0.8f, Screen.height * 0.5f);
+            confirmRect.height = (confirmRect.width * SkipLevelConfirm.height) / SkipLevelConfirm.width;
+            confirmRect.y = (Screen.height-confirmRect.height)/2;
 
-            GUI.DrawTexture(sourceRect, SkipLevelConfirm, ScaleMode.StretchToFill,true);
+            GUI.DrawTexture(confirmRect, SkipLevelConfirm, ScaleMode.StretchToFill,true);
 
-            if(GUI.Button(new Rect(sourceRect.x+(sourceRect.width*0.85f), sourceRect.y, sourceRect.width * 0.15f, sourceRect.height * 0.15f), string.Empty, buttonStyle))
+            if(GUI.Button(new Rect(confirmRect.x+(confirmRect.width*0.85f), confirmRect.y, confirmRect.width * 0.15f, confirmRect.height * 0.15f), string.Empty, buttonStyle))
             {
                 //move back message box
                 SoundManager.current.PlayClickSound();
                 isSkipActive = false;
             }
 
-            if (GUI.Button(new Rect(sourceRect.x+(sourceRect.width*0.24f), sourceRect.y+sourceRect.height*0.52f, sourceRect.width * 0.55f, sourceRect.height * 0.38f), string.Empty, buttonStyle))
+            if (GUI.Button(new Rect(confirmRect.x+(confirmRect.width*0.24f), confirmRect.y+confirmRect.height*0.52f, confirmRect.width * 0.55f, confirmRect.height * 0.38f), string.Empty, buttonStyle))
             {
                 // Skip costs 10 rubies, unlocks the next level and persists both values at once;
                 // isSkipClicked prevents charging twice on repeated clicks.

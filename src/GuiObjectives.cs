@@ -31,7 +31,7 @@ public class GuiObjectives : MonoBehaviour {
 	/// </summary>
 	private string task1=string.Empty,task2=string.Empty,task3=string.Empty;
 
-	private bool IsExisting;
+	private bool IsExiting;
 	private bool isClosing;
 
 	/// <summary>
@@ -457,13 +457,13 @@ public class GuiObjectives : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// IsExisting guards against repeated Escape presses starting several scene loads.
+	/// IsExiting guards against repeated Escape presses starting several scene loads.
 	/// </summary>
 	IEnumerator onExitClick()
 	{
-		if(!IsExisting)
+		if(!IsExiting)
 		{
-			IsExisting=true;
+			IsExiting=true;
 			SoundManager.current.PlayClickSound();
 			Resources.UnloadAsset(Board);
 			Board=null;

@@ -10,7 +10,7 @@ public class GuiPause : MonoBehaviour {
 
 	Texture Background;
 	GameManager manager;
-	private bool IsExisting;
+	private bool IsExiting;
 	
 	void Awake()
 	{
@@ -85,9 +85,9 @@ public class GuiPause : MonoBehaviour {
 	/// </summary>
 	IEnumerator onExitClick()
 	{
-		if(!IsExisting)
+		if(!IsExiting)
 		{
-			IsExisting=true;
+			IsExiting=true;
 			SoundManager.current.PlayClickSound();
 			CleanUp();
 			yield return new WaitForSeconds(0.5f);

@@ -97,11 +97,11 @@ public class GuiSettings : MonoBehaviour {
 			}
 
 			//Facebook
-			Rect faceboobRect=new Rect(BoardRect.x+BoardRect.width*0.25f,BoardRect.y+BoardRect.height*0.55f,BoardRect.width*0.5f,BoardRect.width*0.14f);
+			Rect facebookRect=new Rect(BoardRect.x+BoardRect.width*0.25f,BoardRect.y+BoardRect.height*0.55f,BoardRect.width*0.5f,BoardRect.width*0.14f);
 			if(SocialConnect.getInstance().IsLoggedIn())
 			{
-				GUI.DrawTexture(faceboobRect,FacebookLogout,ScaleMode.StretchToFill,true);
-				if(GUI.Button(faceboobRect,string.Empty,GUIStyle))
+				GUI.DrawTexture(facebookRect,FacebookLogout,ScaleMode.StretchToFill,true);
+				if(GUI.Button(facebookRect,string.Empty,GUIStyle))
 				{
 					showConfirmLogout = true;
 					SoundManager.current.PlayClickSound();
@@ -109,8 +109,8 @@ public class GuiSettings : MonoBehaviour {
 			}
 			else
 			{
-				GUI.DrawTexture(faceboobRect,FacebookConnect,ScaleMode.StretchToFill,true);
-				if(GUI.Button(faceboobRect,string.Empty,GUIStyle))
+				GUI.DrawTexture(facebookRect,FacebookConnect,ScaleMode.StretchToFill,true);
+				if(GUI.Button(facebookRect,string.Empty,GUIStyle))
 				{
 					SoundManager.current.PlayClickSound();
 					MenuGui.current.ConnectFacebook();

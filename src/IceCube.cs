@@ -78,13 +78,13 @@ public class IceCube: MonoBehaviour
             List<Fruit> fruits = manager.getLevel().getNeighborFruits(column, row, false);
             for (int i = 0; i < fruits.Count; i++)
             {
-                var obj = fruits[i];
+                var fruit = fruits[i];
                 // Only landed, unlocked, intact, non-bomb fruit on map tile values 1 to 5 can be
                 // frozen.
-                if (!obj.isBomb() && !obj.isLocked() && !obj.isDestroyed() && obj.isLanded && manager.getLevel().getLevelMapItemAtLocation(obj.column, obj.row) >= 1 && manager.getLevel().getLevelMapItemAtLocation(obj.column, obj.row) <= 5)
+                if (!fruit.isBomb() && !fruit.isLocked() && !fruit.isDestroyed() && fruit.isLanded && manager.getLevel().getLevelMapItemAtLocation(fruit.column, fruit.row) >= 1 && manager.getLevel().getLevelMapItemAtLocation(fruit.column, fruit.row) <= 5)
                 {
                     LastFreezeTime = Time.fixedTime;
-                    obj.Freeze(angry);
+                    fruit.Freeze(angry);
                     if (!angry) break;
                     
                 }

@@ -31,12 +31,12 @@ public class Pumpkin : MonoBehaviour
     {
         for (int i = 0; i < 10; i++)
         {
-            Vector3 tempPos = transform.localScale;
-            tempPos.x += 0.1f;
-            tempPos.y += 0.1f;
+            Vector3 scale = transform.localScale;
+            scale.x += 0.1f;
+            scale.y += 0.1f;
             // Z is held fixed each frame, so only X and Y grow.
-            tempPos.z = 0.8f;
-            transform.localScale = tempPos;
+            scale.z = 0.8f;
+            transform.localScale = scale;
             yield return null;
         }
         this.GetComponent<Renderer>().enabled = false;

@@ -66,8 +66,8 @@ public class Spider : MonoBehaviour {
         {
             manager.PlaySound(WebSound, 0.8f);
             isMoving = true;
-            int _column = column;
-            int _row = row;
+            int oldColumn = column;
+            int oldRow = row;
 
             column = randomFruit.column;
             row = randomFruit.row;
@@ -80,8 +80,8 @@ public class Spider : MonoBehaviour {
             // The target is marked 55 and the old tile is set back to 1 before the spider moves,
             // so the grid already reflects the jump.
             manager.getLevel().setLevelMapItemAtLocation(column, row, 55);
-            manager.getLevel().setLevelMapItemAtLocation(_column, _row, 1);
-            manager.getLevel().setGameObjectLocation(_column, _row, null);
+            manager.getLevel().setLevelMapItemAtLocation(oldColumn, oldRow, 1);
+            manager.getLevel().setGameObjectLocation(oldColumn, oldRow, null);
             manager.getLevel().setGameObjectLocation(column, row, this.gameObject);
 
             StartCoroutine(MoveToPosition(randomFruit));
@@ -99,26 +99,26 @@ public class Spider : MonoBehaviour {
         }
 
         Fruit randomFruit = manager.getLevel().getRandomFruit(true, true);
-        bool NestDestroyed = false;
+        bool jump = false;
 
         // Only a red back spider whose nest is gone leaps, and then only half the time. Otherwise
         // it throws a web.
         if(!NestObject && Random.Range(0, 2) == 1 && RedBackSpider)
         {
-            NestDestroyed = true;
+            jump = true;
         }
 
         if (randomFruit)
         {
-            if (NestDestroyed)
+            if (jump)
             {
                 Jump(randomFruit);
             } else
             {
                 GameObject NewWeb = Instantiate(WebPrefab, new Vector3(this.transform.position.x, this.transform.position.y, 1.01f), Quaternion.identity);
-                Web scr = NewWeb.GetComponent<Web>();
-                scr.column = randomFruit.column;
-                scr.row = randomFruit.row;
+                Web web = NewWeb.GetComponent<Web>();
+                web.column = randomFruit.column;
+                web.row = randomFruit.row;
                 manager.getLevel().setGameObjectLocation(randomFruit.column, randomFruit.row, NewWeb);
                 // Value 53 marks the tile as webbed.
                 manager.getLevel().setLevelMapItemAtLocation(randomFruit.column, randomFruit.row, 53);
@@ -168,11 +168,11 @@ public class Spider : MonoBehaviour {
             transform.position = newPosition;
 
             float newDistance = Vector3.Distance(transform.position, new Vector3(column, row, 0.64f));
-            Vector3 chgScale = transform.localScale;
+            Vector3 scale = transform.localScale;
             // The scale rises to 1 + distance/2 at the midpoint and falls back to 1 on landing,
             // which reads as an arc.
-            chgScale.x = chgScale.y = distance / 2.0f - Mathf.Abs(distance / 2.0f - newDistance) + 1f;
-            transform.localScale = chgScale;
+            scale.x = scale.y = distance / 2.0f - Mathf.Abs(distance / 2.0f - newDistance) + 1f;
+            transform.localScale = scale;
 
             if (fruit && fruit.gameObject && fruit.gameObject.activeSelf)
             {
