@@ -870,7 +870,7 @@ public class GameManager : MonoBehaviour {
                             if (ItemCode == 101)
                             {
                                 target = fruits[0];
-                                level.setLevelMapItemAtLocation(column, row, 1);
+                                level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
                             }
 
                             int FruitPowerUp = 0;
@@ -878,7 +878,7 @@ public class GameManager : MonoBehaviour {
                             // 0 upward, into power-up 3 until BoostCount runs out.
                             if (BoostCount > 0)
                             {
-                                if (level.getLevelMapItemAtLocation(column, row) == 1 || level.getLevelMapItemAtLocation(column, row) == 10 || level.getLevelMapItemAtLocation(column, row) == 11)
+                                if (level.getLevelMapItemAtLocation(column, row) == (int)Tile.TileType.empty || level.getLevelMapItemAtLocation(column, row) == (int)Tile.TileType.SoftGlass || level.getLevelMapItemAtLocation(column, row) == (int)Tile.TileType.HardGlass)
                                 {
                                     FruitPowerUp = 3;
                                     BoostCount--;
@@ -893,11 +893,11 @@ public class GameManager : MonoBehaviour {
                                 FruitPowerUp = 1;
                                 if (level.getLevelMapItemAtLocation(column, row) == 14)
                                 {
-                                    level.setLevelMapItemAtLocation(column, row, 12);
+                                    level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.ChainedGlass);
                                 }
                                 else
                                 {
-                                    level.setLevelMapItemAtLocation(column, row, 1);
+                                    level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
                                 }
                             }
 
@@ -906,24 +906,24 @@ public class GameManager : MonoBehaviour {
                                 FruitPowerUp = 2;
                                 if (level.getLevelMapItemAtLocation(column, row) == 15)
                                 {
-                                    level.setLevelMapItemAtLocation(column, row, 12);
+                                    level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.ChainedGlass);
                                 }
                                 else
                                 {
-                                    level.setLevelMapItemAtLocation(column, row, 1);
+                                    level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
                                 }
                             }
 
                             if (level.getLevelMapItemAtLocation(column, row) == 4)
                             {
                                 FruitPowerUp = 3;
-                                level.setLevelMapItemAtLocation(column, row, 1);
+                                level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
                             }
 
                             if (level.getLevelMapItemAtLocation(column, row) == 5)
                             {
                                 target = Resources.Load("Sprites/Cherries") as GameObject;
-                                level.setLevelMapItemAtLocation(column, row, 1);
+                                level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
                             }
 
                             // The bomb takes the colour tag of the fruit picked above, so it still
@@ -942,11 +942,11 @@ public class GameManager : MonoBehaviour {
                                 // cell.
                                 if (level.getLevelMapItemAtLocation(column, row) == 13)
                                 {
-                                    level.setLevelMapItemAtLocation(column, row, 12);
+                                    level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.ChainedGlass);
                                 }
                                 else
                                 {
-                                    level.setLevelMapItemAtLocation(column, row, 1);
+                                    level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
                                 }
                             }
 
@@ -1129,7 +1129,7 @@ public class GameManager : MonoBehaviour {
                             if (level.getLevelMapItemAtLocation(column, row) == 57)
                             {
                                 spiderComponent.Running = true;
-                                level.setLevelMapItemAtLocation(column, row, 1);
+                                level.setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
                             }
                             else
                             {
@@ -1248,7 +1248,7 @@ public class GameManager : MonoBehaviour {
                 // plain.
                 juice.gameObject.SetActive(true);
                 level.setFruitLocation(col, row, juice);
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "Jug":
                 Fruit jug = PoolManager.getInstance().getFruit(fruits[Random.Range(0, level.getFruitCount())].tag);
@@ -1258,7 +1258,7 @@ public class GameManager : MonoBehaviour {
                 jug.Align();
                 jug.gameObject.SetActive(true);
                 level.setFruitLocation(col, row, jug);
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "Ruby":
                 Fruit ruby = PoolManager.getInstance().getFruit(fruits[Random.Range(0, level.getFruitCount())].tag);
@@ -1268,7 +1268,7 @@ public class GameManager : MonoBehaviour {
                 ruby.Align();
                 ruby.gameObject.SetActive(true);
                 level.setFruitLocation(col, row, ruby);
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "Ghost":
                 if (GhostPrefab == null)
@@ -1282,7 +1282,7 @@ public class GameManager : MonoBehaviour {
                 Ghost GhostScript = spriteObject.GetComponent<Ghost>();
                 GhostScript.column = col;
                 GhostScript.row = row;
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "BlackGhost":
                 if (BlackGhostPrefab == null)
@@ -1294,7 +1294,7 @@ public class GameManager : MonoBehaviour {
                 BlackGhost BlackGhostScript = spriteObject.GetComponent<BlackGhost>();
                 BlackGhostScript.column = col;
                 BlackGhostScript.row = row;
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "AngryBlackGhost":
                 if (BlackGhostPrefab == null)
@@ -1307,7 +1307,7 @@ public class GameManager : MonoBehaviour {
                 AngryBlackGhostScript.column = col;
                 AngryBlackGhostScript.row = row;
                 AngryBlackGhostScript.DropGhost = true;
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "Web":
                 spriteObject = Instantiate(WebPrefab, new Vector3(col, row, 0.65f), Quaternion.identity);
@@ -1330,7 +1330,7 @@ public class GameManager : MonoBehaviour {
                 WitchScript.column = col;
                 WitchScript.row = row;
                 WitchScript.IsAngry = false;
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "AngryWitch":
                 if (WitchPrefab == null)
@@ -1343,7 +1343,7 @@ public class GameManager : MonoBehaviour {
                 AngryWitchScript.column = col;
                 AngryWitchScript.row = row;
                 AngryWitchScript.IsAngry = true;
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "Clam":
                 if (ClamPrefab == null)
@@ -1407,7 +1407,7 @@ public class GameManager : MonoBehaviour {
                 SeaHorse SeaHorseScript = spriteObject.GetComponent<SeaHorse>();
                 SeaHorseScript.column = col;
                 SeaHorseScript.row = row;
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "MysteryCrate":
                 if (MysteryCratePrefab == null)
@@ -1433,7 +1433,7 @@ public class GameManager : MonoBehaviour {
                 CrabScript.column = col;
                 CrabScript.row = row;
                 level.setGameObjectLocation(col, row, spriteObject);
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "PuffFish":
                 if (PuffFishPrefab == null)
@@ -1450,7 +1450,7 @@ public class GameManager : MonoBehaviour {
                     PuffFishScript.ChildStart = true;
                 }
                 level.setGameObjectLocation(col, row, spriteObject);
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
             case "PuffFishBig":
                 if (PuffFishPrefab == null)
@@ -1464,7 +1464,7 @@ public class GameManager : MonoBehaviour {
                 BigPuffFishScript.row = row;
                 BigPuffFishScript.BigFish = true;
                 level.setGameObjectLocation(col, row, spriteObject);
-                level.setLevelMapItemAtLocation(col, row, 1);
+                level.setLevelMapItemAtLocation(col, row, (int)Tile.TileType.empty);
                 break;
         }
     }

@@ -42,7 +42,7 @@ public class Pumpkin : MonoBehaviour
         this.GetComponent<Renderer>().enabled = false;
         Instantiate(ExplosionEffect, new Vector3(this.transform.position.x, this.transform.position.y, 0.7f), Quaternion.identity);
         // Map value 1 marks the tile as a normal free tile again.
-        manager.getLevel().setLevelMapItemAtLocation(column, row, 1);
+        manager.getLevel().setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
         Destroy(this.gameObject);
         yield return null;
     }

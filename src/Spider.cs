@@ -80,7 +80,7 @@ public class Spider : MonoBehaviour {
             // The target is marked 55 and the old tile is set back to 1 before the spider moves,
             // so the grid already reflects the jump.
             manager.getLevel().setLevelMapItemAtLocation(column, row, 55);
-            manager.getLevel().setLevelMapItemAtLocation(oldColumn, oldRow, 1);
+            manager.getLevel().setLevelMapItemAtLocation(oldColumn, oldRow, (int)Tile.TileType.empty);
             manager.getLevel().setGameObjectLocation(oldColumn, oldRow, null);
             manager.getLevel().setGameObjectLocation(column, row, this.gameObject);
 
@@ -223,7 +223,7 @@ public class Spider : MonoBehaviour {
         } else
         {
             Instantiate(DestroyEffect, this.transform.position, Quaternion.identity);
-            manager.getLevel().setLevelMapItemAtLocation(column, row, 1);
+            manager.getLevel().setLevelMapItemAtLocation(column, row, (int)Tile.TileType.empty);
             Destroy(this.gameObject);
         }
     }
