@@ -646,11 +646,11 @@ public class Fruit : MonoBehaviour
         {
             if (popEffect)
             {
-                UVAnimation popEffectTemp = PoolManager.getInstance().getPopEffect(this.tag);
-                if (popEffectTemp)
+                UVAnimation popAnimation = PoolManager.getInstance().getPopEffect(this.tag);
+                if (popAnimation)
                 {
-                    popEffectTemp.gameObject.transform.position = this.transform.position;
-                    popEffectTemp.Play();
+                    popAnimation.gameObject.transform.position = this.transform.position;
+                    popAnimation.Play();
                 }
                 GetComponent<Renderer>().enabled = false;
             }

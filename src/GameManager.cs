@@ -2122,51 +2122,51 @@ public class GameManager : MonoBehaviour {
 				// The beam runs from the cell edge to half a cell past the board. For example,
 				// with 9 rows and the fruit on row 3, the length is 9 + 0.5 - 4 = 5.5, centred
 				// 2.75 above the fruit.
-				float FloatingAreaTo = level.GetRows () + 0.5f - (fruit.row + 1);
-				EffectUp.transform.position = new Vector3 (fruit.column, fruit.row + FloatingAreaTo / 2, zPos);
+				float beamLength = level.GetRows () + 0.5f - (fruit.row + 1);
+				EffectUp.transform.position = new Vector3 (fruit.column, fruit.row + beamLength / 2, zPos);
 				EffectUp.transform.rotation = Quaternion.Euler (new Vector3 (0f, 0f, 90f));
 				Vector3 s = EffectUp.transform.localScale;
-				s.x = FloatingAreaTo;
+				s.x = beamLength;
 				EffectUp.transform.localScale = s;
-				EffectUp.xScaleFactor = FloatingAreaTo / 10;
+				EffectUp.xScaleFactor = beamLength / 10;
                 EffectUp.framesPerSecond = 18f;
                 EffectUp.Play ();
 			}
 
 			if (fruit.row > 0) {
-				float FloatingAreaTo = fruit.row + 0.5f;
+				float beamLength = fruit.row + 0.5f;
 				// The downward beam covers row 0 up to the fruit, with its length set to row +
 				// 0.5.
 				EffectDown.transform.position = new Vector3 (fruit.column, (fruit.row - 1) / 2f + 0.5f, zPos);
 				EffectDown.transform.rotation = Quaternion.Euler (new Vector3 (0f, 0f, -90f));
 				Vector3 s = EffectDown.transform.localScale;
-				s.x = FloatingAreaTo;
+				s.x = beamLength;
 				EffectDown.transform.localScale = s;
-				EffectDown.xScaleFactor = FloatingAreaTo / 10;
+				EffectDown.xScaleFactor = beamLength / 10;
                 EffectDown.framesPerSecond = 18f;
                 EffectDown.Play ();
 			}
 		} else {
 			if (fruit.column < (level.GetColumns () - 1)) {
-				float FloatingAreaTo = level.GetColumns () + 0.5f - (fruit.column + 1);
-				EffectUp.transform.position = new Vector3 (fruit.column + FloatingAreaTo / 2, fruit.row, zPos);
+				float beamLength = level.GetColumns () + 0.5f - (fruit.column + 1);
+				EffectUp.transform.position = new Vector3 (fruit.column + beamLength / 2, fruit.row, zPos);
 				EffectUp.transform.rotation = Quaternion.identity;
 				Vector3 s = EffectUp.transform.localScale;
-				s.x = FloatingAreaTo;
+				s.x = beamLength;
 				EffectUp.transform.localScale = s;
-				EffectUp.xScaleFactor = FloatingAreaTo / 10;
+				EffectUp.xScaleFactor = beamLength / 10;
                 EffectUp.framesPerSecond = 18f;
                 EffectUp.Play ();
 			}
 
 			if (fruit.column > 0) {
-				float FloatingAreaTo = fruit.column + 0.5f;
+				float beamLength = fruit.column + 0.5f;
 				EffectDown.transform.position = new Vector3 ((fruit.column - 1) / 2f, fruit.row, zPos);
 				EffectDown.transform.rotation = Quaternion.Euler (new Vector3 (0f, 0f, 180f));
 				Vector3 s = EffectDown.transform.localScale;
-				s.x = FloatingAreaTo;
+				s.x = beamLength;
 				EffectDown.transform.localScale = s;
-				EffectDown.xScaleFactor = FloatingAreaTo / 10;
+				EffectDown.xScaleFactor = beamLength / 10;
                 EffectDown.framesPerSecond = 18f;
                 EffectDown.Play ();
 			}
